@@ -26,6 +26,7 @@ namespace IAStorIcon
             {
                 switch (this.Severity)
                 {
+                    case EventSeverity.Critical:
                     case EventSeverity.Error:
                         mIcon = ToolTipIcon.Error;
                         break;
@@ -36,7 +37,7 @@ namespace IAStorIcon
                         mIcon = ToolTipIcon.Warning;
                         break;
                     default:
-                        // NoAction and any other severity get no icon.
+                        // NoAction gets no icon.
                         mIcon = ToolTipIcon.None;
                         break;
                 }

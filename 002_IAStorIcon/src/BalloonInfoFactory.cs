@@ -464,7 +464,7 @@ namespace IAStorIcon
             {
                 if ((entry.State == NvmState.DirtyShutdown) ||
                     (entry.State == NvmState.PeerDamagedSmrtStats) ||
-                    (entry.State == NvmState.DirtyShutdown) ||
+                    (entry.State == NvmState.PeerDamagedQuiescent) ||
                     (entry.MissingVolume))
                 {
                     return true;

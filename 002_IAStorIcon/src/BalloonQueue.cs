@@ -17,6 +17,8 @@ namespace IAStorIcon
         /// Holds the time the current balloon should have expired, not the time it was shown.
         /// </summary>
         DateTime mLastMessage = DateTime.Now;
+        /// <summary>Set while a balloon is being shown; showing one closes the one before it.</summary>
+        bool mDisplaying;
 
         public BalloonQueue(NotifyIcon icon)
         {
@@ -40,6 +42,11 @@ namespace IAStorIcon
         {
             lock (mQueue)
             {
+                if (mDisplaying)
+                {
+                    // the close of the balloon that the new one replaces
+                    return;
+                }
                 if (mQueue.Count > 0)
                 {
                     displayBalloon(mQueue.Dequeue());
@@ -79,7 +86,9 @@ namespace IAStorIcon
         private void displayBalloon(BalloonInfo info)
         {
             this.mCurrentDisplayInfo = info;
+            mDisplaying = true;
             mIcon.ShowBalloonTip(DisplayTime, info.Title, info.Description, info.Icon);
+            mDisplaying = false;
             // For example, shown at 10:00:00 with 9000 ms, it counts as expired after 10:00:09.
             mLastMessage = DateTime.Now.AddMilliseconds(DisplayTime);
         }

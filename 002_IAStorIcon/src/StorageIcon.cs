@@ -343,7 +343,7 @@ namespace IAStorIcon
         {
             // Each severity is gated by its own preference; a balloon is posted at most once
             // thanks to the early returns.
-            if (mSettings.ShowError && (info.Severity == EventSeverity.Error))
+            if (mSettings.ShowError && (info.Severity == EventSeverity.Error || info.Severity == EventSeverity.Critical))
             {
                 mBalloonQueue.Post(info);
                 return;
