@@ -33,6 +33,26 @@ namespace IAStorUIHelper
             return false;
         }
 
+        /// <summary>
+        /// True when a volume can be created at all: a controller has a free volume slot and
+        /// either two usable disks in no array or an array with free space.
+        /// </summary>
+        public static bool CanCreateVolume(SystemData data)
+        {
+            foreach (ControllerTable controller in data.Controllers)
+            {
+                int volumes = data.Volumes.Count(v => controllerOfArray(data, v.ArrayId) == controller.Id);
+                int available = data.Disks.Count(d => d.Usage == DiskUsage.Available && d.State == DiskState.Normal &&
+                                                      controllerOfPort(data, d.PortId) == controller.Id);
+                bool freeSpace = data.Arrays.Any(a => a.ControllerId == controller.Id && a.FreeSize > 0);
+                if (volumes < controller.MaxVolumes && (available >= 2 || freeSpace))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         private static int controllerOfPort(SystemData data, int portId)
         {
             PortTable port = data.GetPortById(portId);

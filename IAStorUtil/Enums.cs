@@ -91,4 +91,19 @@ namespace IAStorUtil
         Broken,
         AccelUnavailable
     }
+
+    /// <summary>How the cache accelerates a device: enhanced writes through to the device, maximized keeps writes in the cache.</summary>
+    public enum NVCacheMode
+    {
+        Off,
+        Enhanced,
+        Maximized
+    }
+
+    /// <summary>What kind of device a cache accelerates.</summary>
+    public enum NvmCachedTableType
+    {
+        Volume,
+        Disk
+    }
 }

@@ -20,11 +20,15 @@ namespace IAStorUtil
             Volumes = new List<VolumeTable>();
             RaidLevels = new List<RaidLevelTable>();
             Nvms = new List<NvmTable>();
+            Nvcaches = new List<NvcacheTable>();
+            EmailSettings = new IAStorUtil.Preferences.EmailSettings();
         }
 
         public StorageStatus Status { get; set; }
         public bool ServerPlatform { get; set; }
         public bool EmailNotificationSupport { get; set; }
+        /// <summary>The service's e-mail notification settings.</summary>
+        public IAStorUtil.Preferences.EmailSettings EmailSettings { get; set; }
 
         public List<ControllerTable> Controllers { get; set; }
         public List<PortTable> Ports { get; set; }
@@ -33,6 +37,8 @@ namespace IAStorUtil
         public List<VolumeTable> Volumes { get; set; }
         public List<RaidLevelTable> RaidLevels { get; set; }
         public List<NvmTable> Nvms { get; set; }
+        /// <summary>The solid-state disk cache of each controller that can cache; empty where none can.</summary>
+        public List<NvcacheTable> Nvcaches { get; set; }
 
         /// <summary>True while a volume operation runs or a cache is being built or flushed.</summary>
         public bool IsBusy()
@@ -95,11 +101,14 @@ namespace IAStorUtil
         public string Model { get; set; }
         public string SerialNumber { get; set; }
         public long TotalMB { get; set; }
+        public bool SolidState { get; set; }
         public DiskState State { get; set; }
         public DiskUsage Usage { get; set; }
         /// <summary>The array the disk is a member of, or -1.</summary>
         public int ArrayId { get; set; }
         public bool SystemDisk { get; set; }
+        /// <summary>The disk holds partitions with data.</summary>
+        public bool HasData { get; set; }
         public bool IsAccelerated { get; set; }
         /// <summary>SMART predicts that the disk will fail.</summary>
         public bool SmartEvent { get; set; }
@@ -139,6 +148,8 @@ namespace IAStorUtil
         public bool AutoRebuild { get; set; }
         /// <summary>Errors found by the last verify.</summary>
         public int VerifyErrors { get; set; }
+        /// <summary>A recovery volume's recovery disk shows its files.</summary>
+        public bool MountPartner { get; set; }
 
         /// <summary>True while an operation runs on the volume or waits to finish.</summary>
         public bool Busy
@@ -192,6 +203,31 @@ namespace IAStorUtil
         public bool DirtyData { get; set; }
         /// <summary>The disk or volume the cache accelerates, or -1.</summary>
         public int AssociatedDeviceId { get; set; }
+        public NvmCachedTableType CachedTableType { get; set; }
         public long SizeMB { get; set; }
+    }
+
+    /// <summary>
+    /// The cache on a solid-state disk: the disk it is on, its cache volume, the data volume made
+    /// of the rest of the disk, and the disk or volume it accelerates, in which mode.
+    /// </summary>
+    [Serializable]
+    public class NvcacheTable
+    {
+        public NvcacheTable()
+        {
+            CacheDiskId = -1;
+            CacheVolumeId = -1;
+            DataVolumeId = -1;
+            AcceleratedDeviceId = -1;
+        }
+
+        public int Id { get; set; }
+        public NVCacheMode NvcacheMode { get; set; }
+        public int CacheDiskId { get; set; }
+        public int CacheVolumeId { get; set; }
+        public int DataVolumeId { get; set; }
+        public int AcceleratedDeviceId { get; set; }
+        public NvmCachedTableType AcceleratedDeviceType { get; set; }
     }
 }

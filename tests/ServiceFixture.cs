@@ -7,7 +7,10 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Windows.Threading;
 using IAStorIcon;
+using IAStorUIHelper;
+using IAStorViewModel;
 using IAStorUtil.Events;
 using IAStorUtil.Remoting;
 using StorageService;
@@ -66,6 +69,9 @@ namespace Tests
                 };
                 Application.ThreadException += (s, e) => mShown.Add(e.Exception.ToString());
                 Tray.Start();
+                // the console's view of the storage lives on this thread too, as on its window's
+                Assert.True(UIHelper.Init());
+                Assert.True(SystemDataViewModel.Init(Dispatcher.CurrentDispatcher));
                 ready.Set();
                 Application.Run();
             });
@@ -100,6 +106,14 @@ namespace Tests
             ServiceConnection.OnUserSettingsChange(marker);
             Assert.True(WaitFor(() => back));
             ServiceConnection.EventSink.UserSettingsChanged -= listener;
+        }
+
+        /// <summary>Sends an action as the console does, from the UI thread; false when the service refused it.</summary>
+        public bool Apply(IAStorUtil.StorageAction.BaseAction action)
+        {
+            bool done = OnUi(() => UIHelper.TheHelper.ApplyAction(ref action));
+            Sync();
+            return done;
         }
 
         public void Run(string command)

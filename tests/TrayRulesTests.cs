@@ -38,27 +38,27 @@ namespace Tests
         [InlineData("", "port 0 Port 7", "PortCreated:Info:Port 7")]
         [InlineData("", "fail-disk 1", "VolumeDegraded:Warning:Data")]
         [InlineData("fail-disk 1", "fail-disk 2", "VolumeFailed:Error:Data")]
-        [InlineData("", "delete-volume 0", "VolumeDeleted:Info:Data")]
-        [InlineData("fail-disk 1\ndisk 0 953869", "rebuild 0 3", "VolumeRebuilding:Info:Data")]
-        [InlineData("fail-disk 1\ndisk 0 953869 spare", "rebuild 0 auto", "VolumeAutorebuild:Info:Data")]
-        [InlineData("fail-disk 1\ndisk 0 953869\nrebuild 0 3", "fail-disk 2", "VolumeRebuildFailedUpdate:Error:Data")]
-        [InlineData("fail-disk 1\ndisk 0 953869\nrebuild 0 3", "state 0 Failed", "VolumeRebuildFailed:Error:Data")]
-        [InlineData("", "init 0", "VolumeInitializeStarted:Info:Data")]
-        [InlineData("state 0 BgInit", "init 0", "VolumeInitializing:NoAction:Data")]
-        [InlineData("init 0", "state 0 Normal", "VolumeInitializeCompleted:Info:Data")]
-        [InlineData("", "migrate 0", "VolumeExpanding:Info:Data")]
-        [InlineData("migrate 0", "state 0 MigrationFailed", "VolumeAborted:Error:Data")]
-        [InlineData("", "verify 0", "VolumeVerifyStarted:Info:Data")]
-        [InlineData("state 0 VerifyPaused", "verify 0", "VolumeVerifying:NoAction:Data")]
-        [InlineData("verify 0", "state 0 VerifyPaused", "VolumeVerifyPaused:Info:Data")]
-        [InlineData("", "state 0 VerifyPending", "VolumeVerifyPending:Info:Data")]
-        [InlineData("verify 0\nerrors 0 3", "state 0 Normal 100", "VolumeVerifyAndRepairFound:Warning:Data")]
-        [InlineData("", "verify 0 repair", "VolumeVerifyAndRepairStarted:Info:Data")]
-        [InlineData("state 0 RepairPending", "verify 0 repair", "VolumeVerifyAndRepairRunning:NoAction:Data")]
-        [InlineData("", "state 0 RepairPending", "VolumeVerifyAndRepairPending:Info:Data")]
-        [InlineData("verify 0 repair", "state 0 Normal 100", "VolumeVerifyAndRepairCompleted:Info:Data")]
-        [InlineData("verify 0 repair", "cancel 0", "VolumeVerifyAndRepairCanceled:Info:Data")]
-        [InlineData("verify 0 repair", "state 0 Failed", "VolumeVerifyAndRepairFailed:Error:Data")]
+        [InlineData("", "delete-volume 3", "VolumeDeleted:Info:Data")]
+        [InlineData("fail-disk 1\ndisk 0 953869", "rebuild 3 4", "VolumeRebuilding:Info:Data")]
+        [InlineData("fail-disk 1\ndisk 0 953869 spare", "rebuild 3 auto", "VolumeAutorebuild:Info:Data")]
+        [InlineData("fail-disk 1\ndisk 0 953869\nrebuild 3 4", "fail-disk 2", "VolumeRebuildFailedUpdate:Error:Data")]
+        [InlineData("fail-disk 1\ndisk 0 953869\nrebuild 3 4", "state 3 Failed", "VolumeRebuildFailed:Error:Data")]
+        [InlineData("", "init 3", "VolumeInitializeStarted:Info:Data")]
+        [InlineData("state 3 BgInit", "init 3", "VolumeInitializing:NoAction:Data")]
+        [InlineData("init 3", "state 3 Normal", "VolumeInitializeCompleted:Info:Data")]
+        [InlineData("", "migrate 3", "VolumeExpanding:Info:Data")]
+        [InlineData("migrate 3", "state 3 MigrationFailed", "VolumeAborted:Error:Data")]
+        [InlineData("", "verify 3", "VolumeVerifyStarted:Info:Data")]
+        [InlineData("state 3 VerifyPaused", "verify 3", "VolumeVerifying:NoAction:Data")]
+        [InlineData("verify 3", "state 3 VerifyPaused", "VolumeVerifyPaused:Info:Data")]
+        [InlineData("", "state 3 VerifyPending", "VolumeVerifyPending:Info:Data")]
+        [InlineData("verify 3\nerrors 3 3", "state 3 Normal 100", "VolumeVerifyAndRepairFound:Warning:Data")]
+        [InlineData("", "verify 3 repair", "VolumeVerifyAndRepairStarted:Info:Data")]
+        [InlineData("state 3 RepairPending", "verify 3 repair", "VolumeVerifyAndRepairRunning:NoAction:Data")]
+        [InlineData("", "state 3 RepairPending", "VolumeVerifyAndRepairPending:Info:Data")]
+        [InlineData("verify 3 repair", "state 3 Normal 100", "VolumeVerifyAndRepairCompleted:Info:Data")]
+        [InlineData("verify 3 repair", "cancel 3", "VolumeVerifyAndRepairCanceled:Info:Data")]
+        [InlineData("verify 3 repair", "state 3 Failed", "VolumeVerifyAndRepairFailed:Error:Data")]
         [InlineData("nvm 1", "nvm-state 0 AccelUnavailable", "NvmAccelUnavailable:Warning")]
         [InlineData("nvm 1", "nvm-state 0 Broken", "NvmCacheBroken:Error")]
         [InlineData("nvm 1", "nvm-state 0 PeerDamagedQuiescent", "NvmCachePeerDamagedQuiescent:Warning")]
@@ -67,7 +67,7 @@ namespace Tests
         [InlineData("nvm 1\nnvm-state 0 PeerDamagedSmrtStats", "nvm-state 0 Normal", "NvmCachePeerPresentCleared:Info")]
         [InlineData("nvm 1", "nvm-missing 0", "NvmCacheVolMissing:Warning")]
         [InlineData("nvm 1", "nvm-dirty 0", "NvmCacheDirtyData:Warning")]
-        [InlineData("", "errors 0 2", "")]
+        [InlineData("", "errors 3 2", "")]
         public void TheTranslatorNamesEachChangeWithItsSeverity(string setup, string change, string expected)
         {
             StorageModel m = model(OneVolume + (setup.Length > 0 ? "\n" + setup : ""));
@@ -90,9 +90,9 @@ namespace Tests
         [InlineData("fail-disk 1\nnvm 1\nnvm-state 0 DirtyShutdown", "I_1_0_43", EventSeverity.Warning)]
         [InlineData("nvm 1\nnvm-state 0 PeerDamagedQuiescent", "I_9_5_7", EventSeverity.Warning)]
         [InlineData("nvm 1\nnvm-missing 0", "I_9_5_7", EventSeverity.Warning)]
-        [InlineData("delete-volume 0", "I_1_0_45", EventSeverity.Info)]
+        [InlineData("delete-volume 3", "I_1_0_45", EventSeverity.Info)]
         [InlineData("", "I_1_0_42", EventSeverity.Info)]
-        [InlineData("delete-volume 0\nvolume Fast Raid0 1,2", null, EventSeverity.Info)]
+        [InlineData("delete-volume 3\nvolume Fast Raid0 1,2", null, EventSeverity.Info)]
         public void TheLogonBalloonNamesTheWorstState(string setup, string key, EventSeverity severity)
         {
             BalloonInfo info = BalloonInfoFactory.GetLogOnBalloonInfo(model(OneVolume + (setup.Length > 0 ? "\n" + setup : "")).Snapshot());
@@ -104,15 +104,15 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("state 0 Verifying 20", "I_1_0_9")]
-        [InlineData("state 0 RepairPending 20", "I_1_0_9")]
-        [InlineData("state 0 BgInit 20", "I_1_0_6")]
-        [InlineData("state 0 Initializing 20", "I_1_0_8")]
-        [InlineData("state 0 MigrationFailed 20", "I_1_0_47")]
-        [InlineData("state 0 GeneralizationOriginalFailed 20", "I_1_0_48")]
-        [InlineData("state 0 Generalization 20", "I_1_0_49")]
+        [InlineData("state 3 Verifying 20", "I_1_0_9")]
+        [InlineData("state 3 RepairPending 20", "I_1_0_9")]
+        [InlineData("state 3 BgInit 20", "I_1_0_6")]
+        [InlineData("state 3 Initializing 20", "I_1_0_8")]
+        [InlineData("state 3 MigrationFailed 20", "I_1_0_47")]
+        [InlineData("state 3 GeneralizationOriginalFailed 20", "I_1_0_48")]
+        [InlineData("state 3 Generalization 20", "I_1_0_49")]
         [InlineData("nvm 1\nnvm-state 0 Partial", "I_9_5_8")]
-        [InlineData("nvm 1\nnvm-state 0 CreateFlush\nstate 0 Verifying 20", "I_1_0_9")]
+        [InlineData("nvm 1\nnvm-state 0 CreateFlush\nstate 3 Verifying 20", "I_1_0_9")]
         public void TheBusyTextShowsTheRunningOperation(string setup, string key)
         {
             StorageModel m = model(OneVolume + "\n" + setup);
@@ -122,7 +122,7 @@ namespace Tests
         [Fact]
         public void ARemovedDiskThatLeavesEnoughForAVolumeSaysSo()
         {
-            StorageModel m = model(OneVolume + "\ndelete-volume 0");
+            StorageModel m = model(OneVolume + "\ndelete-volume 3");
             SystemData data = m.Snapshot();
             Assert.Equal(TrayTests.Text("I_1_0_46"),
                          BalloonInfoFactory.GetBalloonInfo(new DiskEventArgs(data, DiskEventType.DiskDetached, EventSeverity.Warning, "Port 0")).Description);
@@ -138,8 +138,8 @@ namespace Tests
         [InlineData("disk 0 1000\ndisk 0 1000", RaidType.Raid1, true)]
         [InlineData("disk 0 1000\ndisk 0 1000", RaidType.Raid5, false)]
         [InlineData("disk 0 1000\ndisk 0 1000\ndisk 0 1000", RaidType.Raid5, true)]
-        [InlineData("disk 0 1000\ndisk 0 1000\ndisk 0 1000\ndisk 0 1000\nvolume Second Raid1 3,4", RaidType.Raid1, false)]
-        [InlineData("disk 0 1000\ndisk 0 1000\nfail-disk 3", RaidType.Raid1, false)]
+        [InlineData("disk 0 1000\ndisk 0 1000\ndisk 0 1000\ndisk 0 1000\nvolume Second Raid1 4,5", RaidType.Raid1, false)]
+        [InlineData("disk 0 1000\ndisk 0 1000\nfail-disk 4", RaidType.Raid1, false)]
         public void ASimpleCreateNeedsALevelASlotAndFreeDisks(string setup, RaidType type, bool expected)
         {
             // Data holds disks 1 and 2; disk 0 is the system disk and does not count

@@ -51,11 +51,11 @@ namespace Tests
         [Fact]
         public void T1_IconAndTooltipFollowTheStorageHealth()
         {
-            f.Run("verify 0");
+            f.Run("verify 3");
             f.Model.Tick();
             Assert.True(ServiceFixture.WaitFor(() => f.IconText == Text("I_1_0_9", 10) && shows("mBusyIcon")));
 
-            f.Run("cancel 0");
+            f.Run("cancel 3");
             f.Run("fail-disk 1");
             Assert.True(ServiceFixture.WaitFor(() => f.IconText == Text("I_1_0_18") && shows("mWarningIcon")));
 
@@ -114,7 +114,7 @@ namespace Tests
                 Assert.False(TrayIconSettings.Create().ShowInfo);
                 Assert.True(ServiceFixture.WaitFor(() => heard == WindowsIdentity.GetCurrent().Name));
                 f.Run("disk 0 100000");
-                f.Run("smart 3");
+                f.Run("smart 4");
                 f.Sync();
                 Assert.Equal(new[] { Text("I_1_0_14", "Port 0") }, f.Balloons());
 

@@ -22,8 +22,11 @@ using IAStorViewModel.StorageActionHelper;
 using IAStorViewModel.DataViewModels;
 using IAStorUI.L10N;
 using IntelVisualDesign;
-using PSIClient;
-using UIHelper = IAStorViewModel.UIHelper;
+using IAStorUtil.Remoting;
+using UIHelper = IAStorUIHelper.UIHelper;
+using Status = IAStorUI.Pages.Status;
+using Accelerate = IAStorUI.Pages.Accelerate;
+using Preferences = IAStorUI.Pages.Preferences;
 
 namespace IAStorUI
 {
@@ -286,13 +289,12 @@ namespace IAStorUI
                 return;
             }
 
-            PsiClient.Terminate();
-
-            DebugLog.Exit();
-                 
             // Save values of Window placement
             if (canChangePage())
             {
+                ServiceConnection.Close();
+                DebugLog.Exit();
+
                 if (IsServerPlatform)
                 {
                     // The key must match the one used in MainWindow_Loaded, or the saved placement
@@ -313,13 +315,17 @@ namespace IAStorUI
         }
         private void F1Key_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            // An F1 press always clears the submenu context. It switches pages only when the
-            // command carries a non-empty string key.
+            // An F1 press always clears the submenu context. It switches pages when the command
+            // carries a non-empty string key, and shows the help otherwise.
             SubmenuItem = null;
             string parameter = e.Parameter as string;
             if (!string.IsNullOrEmpty(parameter))
             {
                 SelectPage(parameter);
+            }
+            else
+            {
+                HelpMediator.Launch(null);
             }
         }
         #endregion // Event Handlers

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
@@ -17,7 +18,7 @@ namespace StorageService
     {
         private readonly object mLock = new object();
         private readonly SystemData mData = new SystemData();
-        private readonly Dictionary<Type, Func<BaseAction, bool>> mActions = new Dictionary<Type, Func<BaseAction, bool>>();
+        private readonly Dictionary<Type, MethodInfo> mActions = new Dictionary<Type, MethodInfo>();
         private Timer mTicker;
 
         public StorageModel()
@@ -28,11 +29,12 @@ namespace StorageService
             mData.RaidLevels.Add(new RaidLevelTable { Id = 3, RaidLevel = RaidType.Raid10, MinDisks = 4, IsRedundant = true });
             mData.RaidLevels.Add(new RaidLevelTable { Id = 4, RaidLevel = RaidType.Recovery, MinDisks = 2, IsRedundant = true });
             Step = 10;
-            registerActions();
+            // each action of the console is applied by an apply(SomeAction) method of this class
+            foreach (MethodInfo method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance).Where(m => m.Name == "apply"))
+            {
+                mActions[method.GetParameters()[0].ParameterType] = method;
+            }
         }
-
-        /// <summary>Fills the table of the console's actions that the model applies.</summary>
-        partial void registerActions();
 
         /// <summary>Raised after every change, outside the model's lock.</summary>
         public event Action Changed;
@@ -75,11 +77,19 @@ namespace StorageService
         /// <summary>Applies an action of the console; false when the system refuses it.</summary>
         public bool Apply(BaseAction action)
         {
-            Func<BaseAction, bool> handler;
+            MethodInfo handler;
             bool done;
             lock (mLock)
             {
-                done = mActions.TryGetValue(action.GetType(), out handler) && handler(action);
+                try
+                {
+                    done = mActions.TryGetValue(action.GetType(), out handler) && (bool)handler.Invoke(this, new object[] { action });
+                }
+                catch (TargetInvocationException)
+                {
+                    // an action on something that is not there
+                    done = false;
+                }
                 if (done)
                 {
                     updateStatus();
@@ -195,6 +205,12 @@ namespace StorageService
         private static int nextId<T>(IEnumerable<T> rows, Func<T, int> id)
         {
             return rows.Any() ? rows.Max(id) + 1 : 0;
+        }
+
+        /// <summary>Disks and volumes are devices: they share one set of ids, as the driver's devices do.</summary>
+        private int nextDeviceId()
+        {
+            return Math.Max(nextId(mData.Disks, d => d.Id), nextId(mData.Volumes, v => v.Id));
         }
 
         private static int number(string word)
@@ -316,7 +332,7 @@ namespace StorageService
 
             var volume = new VolumeTable
             {
-                Id = nextId(mData.Volumes, v => v.Id),
+                Id = nextDeviceId(),
                 ArrayId = array.Id,
                 VolumeName = name,
                 RaidLevelId = level.Id,
@@ -346,7 +362,7 @@ namespace StorageService
                     }
                     var added = new DiskTable
                     {
-                        Id = nextId(mData.Disks, d => d.Id),
+                        Id = nextDeviceId(),
                         PortId = number(args[0]),
                         TotalMB = long.Parse(args[1], CultureInfo.InvariantCulture),
                         SystemDisk = args.Contains("system"),
@@ -428,7 +444,15 @@ namespace StorageService
                     volume(args[0]).State = VolumeState.Normal;
                     return "ok";
                 case "nvm":
-                    mData.Nvms.Add(new NvmTable { Id = nextId(mData.Nvms, n => n.Id), AssociatedDeviceId = number(args[0]), State = NvmState.Normal });
+                    // nvm <device>: a memory cache accelerating a disk or a volume
+                    int device = number(args[0]);
+                    mData.Nvms.Add(new NvmTable
+                    {
+                        Id = nextId(mData.Nvms, n => n.Id),
+                        AssociatedDeviceId = device,
+                        CachedTableType = mData.GetDiskById(device) != null ? NvmCachedTableType.Disk : NvmCachedTableType.Volume,
+                        State = NvmState.Normal
+                    });
                     return "ok cache " + mData.Nvms.Last().Id;
                 case "nvm-state":
                     nvm(args[0]).State = parse<NvmState>(args[1]);

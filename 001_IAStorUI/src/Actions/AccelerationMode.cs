@@ -2,7 +2,6 @@ namespace IAStorUI.Actions
 {
     using System.Windows;
     using System.Windows.Controls;
-    using IAStorCommon.EventArguments;
     using IAStorUIHelper;
     using IAStorUtil;
     using IAStorUI.Pages;

@@ -152,7 +152,7 @@ namespace IAStorUI.Actions
                 {
                     // A false return means the mode did not change. In that case the generic
                     // failure message is shown with no extra detail.
-                    if (!nvcache.SwitchAccelerationModeAction(IAStorUtil.NVCacheMode.NVC_ACCELERATION_ENHANCED))
+                    if (!nvcache.SwitchAccelerationModeAction(IAStorUtil.NVCacheMode.Enhanced))
                     {
                         FailedAction.FailedActionMessage(null);
                     }
@@ -187,7 +187,7 @@ namespace IAStorUI.Actions
                 {
                     // The Maximized button maps to NVC_ACCELERATION_FULL, and the Enhanced button
                     // maps to NVC_ACCELERATION_ENHANCED.
-                    if (!nvcache.SwitchAccelerationModeAction(IAStorUtil.NVCacheMode.NVC_ACCELERATION_FULL))
+                    if (!nvcache.SwitchAccelerationModeAction(IAStorUtil.NVCacheMode.Maximized))
                     {
                         FailedAction.FailedActionMessage(null);
                     }

@@ -10,7 +10,7 @@ namespace IAStorUI.Pages
     /// <summary>
     /// Interaction logic for AccelerateCache.xaml
     /// </summary>
-    public partial class AccelerateCache : BasePage
+    public partial class AccelerateCache : Common.BasePage
     {
         public AccelerateCache()
         {

@@ -1,8 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
-using IAStorUI.Util;
 using IAStorUI.Pages.Dialogs;
-using IAStorCommon.EventLogger;
 
 using IAStorUIHelper;
 

@@ -14,7 +14,7 @@ namespace IAStorUI.Pages
     /// Base Page provides the common features that can be used on any
     /// page.
     /// </summary>
-    public class BasePage : BaseUIPage
+    public class BasePage : Common.BasePage
     {
         /// <summary>
         /// Gets or sets the helper.

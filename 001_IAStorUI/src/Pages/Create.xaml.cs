@@ -8,7 +8,6 @@ namespace IAStorUI.Pages
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media.Animation;
-    using IAStorDataMgrSvc;
     using IAStorUI.Actions;
     using IAStorUI.Commands;
     using IAStorUI.L10N;
@@ -120,9 +119,9 @@ namespace IAStorUI.Pages
                 // stays null and no info line is added.
                 if (mCreateData.VolumeHasData())
                 {
-                    if (((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.RIDT_RAID0 ||
-                        ((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.RIDT_RAID5 ||
-                        ((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.RIDT_RAID10)
+                    if (((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.Raid0 ||
+                        ((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.Raid5 ||
+                        ((UIRaidLevelTable)mCreateData.SelectedRaidLevelView).RaidLevel.RaidLevel == RaidType.Raid10)
                     {
                         warningText = L10N.IAStorUI.U_10_0_2;
                     }

@@ -2,7 +2,7 @@ using IAStorUI.Pages.Common;
 
 namespace IAStorUI.Pages
 {
-    public partial class LakeTinyView : BasePage
+    public partial class LakeTinyView : Common.BasePage
     {
         public LakeTinyView()
         {

@@ -90,17 +90,17 @@ namespace IAStorUI.Pages
         private void SimpleCreateRecovery_Click(object sender, RoutedEventArgs e)
         {
             // ShowDialog is modal, so this handler returns only after the dialog closes.
-            new SimpleCreateConfirm(RaidType.RecoveryLevel).ShowDialog();
+            new SimpleCreateConfirm(RaidType.Recovery).ShowDialog();
         }
 
         private void SimpleCreateRAID0_Click(object sender, RoutedEventArgs e)
         {
-            new SimpleCreateConfirm(RaidType.RAID0Level).ShowDialog();
+            new SimpleCreateConfirm(RaidType.Raid0).ShowDialog();
         }
 
         private void SimpleCreateRAID1_Click(object sender, RoutedEventArgs e)
         {
-            new SimpleCreateConfirm(RaidType.RAID1Level).ShowDialog();
+            new SimpleCreateConfirm(RaidType.Raid1).ShowDialog();
         }
 
         private void CreateCustom_Click(object sender, RoutedEventArgs e)

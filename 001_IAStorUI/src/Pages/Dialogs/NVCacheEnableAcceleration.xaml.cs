@@ -319,7 +319,7 @@ namespace IAStorUI.Pages.Dialogs
                     mSelectedItemForAcceleration = item;
 
                     //// If we are setting up the cache volume
-                    if (mAccelerationMode == IAStorUI.Actions.AccelerationMode.Smart)
+                    if (mAccelerationMode == IAStorUI.Actions.AccelerationMode.Full)
                     {
                         //// Disable the default option if the drive is to small.
                         DefaultCacheSizeRadioButton.IsEnabled = CanCreateDataVol;
@@ -359,7 +359,7 @@ namespace IAStorUI.Pages.Dialogs
             // cache volume.
             bool CreateCacheVolSucceeded = true;
             IAStorUtil.StorageAction.SdiError sdiError = 0;
-            if (mAccelerationMode == IAStorUI.Actions.AccelerationMode.Smart)
+            if (mAccelerationMode == IAStorUI.Actions.AccelerationMode.Full)
             {
                 IAStorUtil.StorageAction.NVCacheAction createCacheVolAction = new NVCacheAction();
                 // Smart mode needs a selected SSD. The constructor sets the first available one as
@@ -392,7 +392,7 @@ namespace IAStorUI.Pages.Dialogs
                 // IsChecked is a nullable bool. .Value assumes it holds a value.
                 if (EnableSafeModeRadioButton.IsChecked.Value)
                 {
-                    accelerationMode = IAStorUtil.NVCacheMode.Safemode;
+                    accelerationMode = IAStorUtil.NVCacheMode.Enhanced;
                 }
                 else
                 {

@@ -10,7 +10,6 @@ namespace IAStorUI.Pages.Dialogs
     using IAStorUIHelper;
     using IAStorUtil;
     using IAStorUI.Commands;
-    using IAStorCommon;
 
     #endregion Using Directives
 

@@ -113,11 +113,11 @@ namespace IAStorUI.Pages.Dialogs
             // performance had been checked.
             if (this.EnablePerformanceModeRadioButton.IsEnabled && this.EnablePerformanceModeRadioButton.IsChecked.Value)
             {
-                nvmStateChange.NewState = IAStorUtil.NvmState.PerfMode;
+                nvmStateChange.NewState = IAStorUtil.NvmState.Pinned;
             }
             else
             {
-                nvmStateChange.NewState = IAStorUtil.NvmState.SafeMode;
+                nvmStateChange.NewState = IAStorUtil.NvmState.UnPinned;
             }
             // ApplyAction takes the action by ref, which needs a variable declared as BaseAction.
             StorageAction.BaseAction action = nvmStateChange;

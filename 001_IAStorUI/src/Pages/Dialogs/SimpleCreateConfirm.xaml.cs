@@ -10,10 +10,7 @@ using IAStorViewModel;
 using IAStorViewModel.CreateVolume;
 using IAStorViewModel.DataViewModels;
 using IAStorUtil;
-using StorageCommon.WCFCommon.PSIUtil;
-using StorageCommon.Logger;
 using System.Windows.Automation;
-using StorageCommon.PSIUtils;
 using System.Windows.Interop;
 
 namespace IAStorUI.Pages.Dialogs

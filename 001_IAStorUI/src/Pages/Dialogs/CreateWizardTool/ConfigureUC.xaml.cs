@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using IAStorViewModel.DialogViewModels;
 using IAStorUtil;
-using StorageCommon.DataStructures;
-using StorageCommon.PSIUtils;
 
 namespace IAStorUI.Pages.Dialogs.CreateWizardTool
 {

@@ -10,8 +10,6 @@ using IAStorViewModel;
 using IAStorViewModel.DataViewModels;
 using IAStorViewModel.CreateVolume;
 using IAStorViewModel.ControlViewModels;
-using PSIContract = StorageCommon.PSIUtils;
-using StorageCommon.Logger;
 using IAStorUtil;
 using System.Helper.VisualDesign;
 using System.Windows.Automation;

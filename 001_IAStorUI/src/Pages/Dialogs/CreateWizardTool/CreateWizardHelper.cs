@@ -1,5 +1,4 @@
 using System;
-using IAStorCommon;
 using System.Windows;
 
 namespace IAStorUI.Pages.Dialogs.CreateWizardTool
