@@ -366,6 +366,8 @@ namespace StorageService
                         PortId = number(args[0]),
                         TotalMB = long.Parse(args[1], CultureInfo.InvariantCulture),
                         SystemDisk = args.Contains("system"),
+                        HasData = args.Contains("system") || args.Contains("data"),
+                        SolidState = args.Contains("ssd"),
                         Usage = args.Contains("spare") ? DiskUsage.Spare : DiskUsage.Available
                     };
                     added.Model = "Disk " + added.TotalMB / 1024 + " GB";
