@@ -32,6 +32,8 @@ namespace IAStorUI
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // the program ends with its main window, which is the console's window or the error
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
             var loading = new LoadingScreen(L10N.IAStorUI.LOADING_TEXT);
             loading.Show();
             try
@@ -45,9 +47,9 @@ namespace IAStorUI
             }
             catch (CoreException)
             {
-                loading.Close();
                 var error = new ServiceError();
                 MainWindow = error;
+                loading.Close();
                 error.Show();
             }
         }
