@@ -39,6 +39,8 @@ namespace IAStorUtil
         public List<NvmTable> Nvms { get; set; }
         /// <summary>The solid-state disk cache of each controller that can cache; empty where none can.</summary>
         public List<NvcacheTable> Nvcaches { get; set; }
+        /// <summary>The pinning cache; null where the service reports none.</summary>
+        public PinningTable Pinning { get; set; }
 
         /// <summary>True while a volume operation runs or a cache is being built or flushed.</summary>
         public bool IsBusy()

@@ -29,6 +29,7 @@ namespace StorageService
             mData.RaidLevels.Add(new RaidLevelTable { Id = 3, RaidLevel = RaidType.Raid10, MinDisks = 4, IsRedundant = true });
             mData.RaidLevels.Add(new RaidLevelTable { Id = 4, RaidLevel = RaidType.Recovery, MinDisks = 2, IsRedundant = true });
             Step = 10;
+            mData.Pinning = new PinningTable();
             // each action of the console is applied by an apply(SomeAction) method of this class
             foreach (MethodInfo method in GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance).Where(m => m.Name == "apply"))
             {
@@ -465,6 +466,12 @@ namespace StorageService
                 case "nvm-dirty":
                     nvm(args[0]).DirtyData = args.Length < 2 || args[1] != "off";
                     return "ok";
+                case "pinning":
+                    return pinning(args);
+                case "pin":
+                    return pin(args);
+                case "unpin":
+                    return unpin(args);
                 case "server":
                     mData.ServerPlatform = args[0] == "on";
                     return "ok";
@@ -481,6 +488,7 @@ namespace StorageService
                     mData.Nvms.Clear();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
+                    pinning(new[] { "off" });
                     return "ok";
                 case "show":
                     return describe();
