@@ -26,6 +26,7 @@ namespace IAStorViewModel
         private readonly Dictionary<int, ArrayViewModel> mArrays = new Dictionary<int, ArrayViewModel>();
         private readonly Dictionary<int, VolumeViewModel> mVolumes = new Dictionary<int, VolumeViewModel>();
         private bool mCanCreateVolume;
+        private bool mShowNgsaOptionInMenu;
 
         private SystemDataViewModel(Dispatcher dispatcher)
         {
@@ -78,11 +79,22 @@ namespace IAStorViewModel
             }
         }
 
-        /// <summary>The pinning page's view model, where the system offers pinning; else null.</summary>
+        /// <summary>The pinning page's view model, once the service has reported the pinning cache; else null.</summary>
         public NgsaPageViewModel Ngsa { get; private set; }
 
-        /// <summary>The pinning page belongs in the menu now.</summary>
-        public bool ShowNgsaOptionInMenu { get; private set; }
+        /// <summary>The pinning page belongs in the menu now: the system offers pinning.</summary>
+        public bool ShowNgsaOptionInMenu
+        {
+            get { return mShowNgsaOptionInMenu; }
+            private set
+            {
+                if (mShowNgsaOptionInMenu != value)
+                {
+                    mShowNgsaOptionInMenu = value;
+                    OnPropertyChanged("ShowNgsaOptionInMenu");
+                }
+            }
+        }
 
         public VolumeViewModel GetVolume(int id)
         {
@@ -211,6 +223,12 @@ namespace IAStorViewModel
             UIHelper.Sync(Arrays, allArrays);
 
             CanCreateVolume = DataHelper.CanCreateVolume(data);
+            if (data.Pinning != null)
+            {
+                Ngsa = Ngsa ?? new NgsaPageViewModel();
+                Ngsa.Update(data.Pinning);
+            }
+            ShowNgsaOptionInMenu = data.Pinning != null && data.Pinning.Supported;
             OnPropertyChanged("SystemData");
             MenuRelayCommand.RequeryAll();
         }
