@@ -479,6 +479,7 @@ namespace StorageService
                     mData.Arrays.Clear();
                     mData.Volumes.Clear();
                     mData.Nvms.Clear();
+                    mData.EmailSettings = new IAStorUtil.Preferences.EmailSettings();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
                     return "ok";
