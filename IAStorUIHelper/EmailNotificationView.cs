@@ -1,20 +1,32 @@
+using System.ComponentModel;
 using IAStorUtil.Preferences;
 using IAStorUtil.StorageAction;
 
 namespace IAStorUIHelper
 {
     /// <summary>The service's e-mail notification settings as the console edits them, until they are applied.</summary>
-    public class EmailNotificationView
+    public class EmailNotificationView : INotifyPropertyChanged
     {
         private EmailSettings mPersisted;
+        private EmailSettings mSettings;
 
         public EmailNotificationView()
         {
             LoadPersistedSettings();
         }
 
-        /// <summary>The settings being edited.</summary>
-        public EmailSettings EmailSettings { get; private set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The settings being edited; replaced, and announced, when the edits are dropped.</summary>
+        public EmailSettings EmailSettings
+        {
+            get { return mSettings; }
+            private set
+            {
+                mSettings = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("EmailSettings"));
+            }
+        }
 
         /// <summary>The edited settings differ from those the service keeps.</summary>
         public bool Dirty

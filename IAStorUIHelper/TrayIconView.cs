@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Security.Principal;
 using IAStorUtil.Preferences;
@@ -18,8 +19,13 @@ namespace IAStorUIHelper
             LoadPersistedSettings();
         }
 
+        /// <summary>
+        /// Raised with "ShowIcon" when the user's change has been stored, and with an empty name
+        /// (every property) when the stored settings were read again.
+        /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>Whether the tray shows its icon; setting it stores and announces the change.</summary>
         public bool ShowIcon
         {
             get { return mSettings.ShowIcon; }
@@ -35,11 +41,14 @@ namespace IAStorUIHelper
             }
         }
 
-        /// <summary>Reads the stored settings again, after another process changed them.</summary>
+        /// <summary>
+        /// Reads the stored settings again, after another process changed them. This is no change
+        /// of the user's here, so it is not raised as one.
+        /// </summary>
         public void LoadPersistedSettings()
         {
             mSettings = TrayIconSettings.Create();
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ShowIcon"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
     }
 }
