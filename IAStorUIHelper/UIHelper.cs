@@ -126,6 +126,13 @@ namespace IAStorUIHelper
             return mVolumes.TryGetValue(id, out volume) ? volume : null;
         }
 
+        /// <summary>The array row of this id, or null.</summary>
+        public UIArrayTable GetArray(int id)
+        {
+            UIArrayTable array;
+            return mArrays.TryGetValue(id, out array) ? array : null;
+        }
+
         /// <summary>The disk row of this id, or null.</summary>
         public UIDiskTable GetDisk(int id)
         {

@@ -176,10 +176,12 @@ namespace IAStorViewModel
                         volumes.Add(uiVolume);
                     }
                     UIHelper.Sync(uiArray.ArrayVolumes, volumes);
+                    UIHelper.Sync(uiArray.TreeChildren, volumes.Cast<BaseDataViewModel>().Concat(members).ToList());
                     arrays.Add(uiArray);
                 }
                 UIHelper.Sync(uiController.Arrays, arrays);
                 UIHelper.Sync(uiController.ArrayDisks, arrayDisks);
+                UIHelper.Sync(uiController.TreeChildren, arrays.Cast<BaseDataViewModel>().Concat(ports).ToList());
                 allArrays.AddRange(arrays);
 
                 var nonArrayDisks = new List<DiskViewModel>();
@@ -204,6 +206,9 @@ namespace IAStorViewModel
                         uiDisk.Disk = disk;
                     }
                     port.Disk = uiDisk;
+                    // a disk in an array shows under its array, any other under its port
+                    UIHelper.Sync(port.TreeChildren, uiDisk == null || uiDisk is ArrayDiskViewModel ?
+                                                     new List<BaseDataViewModel>() : new List<BaseDataViewModel> { uiDisk });
                 }
                 controllers.Add(uiController);
             }

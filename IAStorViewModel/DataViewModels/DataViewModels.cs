@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using IAStorUIHelper;
 using IAStorUtil;
 using StorageCommon;
 
@@ -14,6 +15,12 @@ namespace IAStorViewModel.DataViewModels
         private bool mIsCurrent;
         private bool mIsRelated;
         private bool mAllRelatedItemsHaveBeenSet;
+        private bool mIsSelected;
+
+        protected BaseDataViewModel()
+        {
+            TreeChildren = new ObservableCollection<BaseDataViewModel>();
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -32,6 +39,16 @@ namespace IAStorViewModel.DataViewModels
             get { return mIsRelated; }
             set { set(ref mIsRelated, value, "IsRelated"); }
         }
+
+        /// <summary>The item is the one selected in the Manage page's tree.</summary>
+        public bool IsSelected
+        {
+            get { return mIsSelected; }
+            set { set(ref mIsSelected, value, "IsSelected"); }
+        }
+
+        /// <summary>The items under this one in the Manage page's tree.</summary>
+        public ObservableCollection<BaseDataViewModel> TreeChildren { get; private set; }
 
         /// <summary>Every item related to this one has been marked, so views can lay them out.</summary>
         public bool AllRelatedItemsHaveBeenSet
@@ -175,6 +192,12 @@ namespace IAStorViewModel.DataViewModels
             set { set(ref mCreatePageContext, value, "CreatePageContext"); }
         }
 
+        /// <summary>The console's row of the disk, which the disk actions take; null when it has none.</summary>
+        public UIDiskTable UIRow
+        {
+            get { return UIHelper.TheHelper == null ? null : UIHelper.TheHelper.GetDisk(Id); }
+        }
+
         public override int Id
         {
             get { return Disk.Id; }
@@ -221,6 +244,12 @@ namespace IAStorViewModel.DataViewModels
 
         public ControllerViewModel Controller { get; internal set; }
 
+        /// <summary>The console's row of the array, which the array actions take; null when it has none.</summary>
+        public UIArrayTable UIRow
+        {
+            get { return UIHelper.TheHelper == null ? null : UIHelper.TheHelper.GetArray(Id); }
+        }
+
         public override int Id
         {
             get { return ArrayModel.Id; }
@@ -265,6 +294,12 @@ namespace IAStorViewModel.DataViewModels
         {
             get { return mCreatePageContext; }
             set { set(ref mCreatePageContext, value, "CreatePageContext"); }
+        }
+
+        /// <summary>The console's row of the volume, which the volume and array actions take; null when it has none.</summary>
+        public UIVolumeTable UIRow
+        {
+            get { return UIHelper.TheHelper == null ? null : UIHelper.TheHelper.GetVolume(Id); }
         }
 
         public override int Id

@@ -152,6 +152,7 @@ namespace StorageService
                     moved = true;
                     nvm.State = NvmState.Normal;
                 }
+                moved |= tickLocating();
                 if (moved)
                 {
                     updateStatus();
