@@ -1,7 +1,10 @@
 namespace IAStorUI.Pages.Client
 {
     using System.Windows;
+    using Actions;
     using IAStorViewModel;
+    using IAStorViewModel.DataViewModels;
+    using IAStorViewModel.PageViewModels;
     using Pages.Common;
     using L10N;
 
@@ -38,6 +41,52 @@ namespace IAStorUI.Pages.Client
             {
                 baseViewModel.InitializeViewModel();
             }
+        }
+
+        /// <summary>The item chosen in the tree becomes the one whose details show.</summary>
+        private void ManageTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            MngPageViewModel viewModel = this.DataContext as MngPageViewModel;
+            if (viewModel != null)
+            {
+                viewModel.SelectedItem = e.NewValue as BaseDataViewModel;
+            }
+        }
+
+        // The details' buttons carry the console's row of the item (UIHelper's), which the actions take.
+        private void EnableWriteCache_Click(object sender, RoutedEventArgs e)
+        {
+            ArrayActions.EnableDiskDataCache(sender);
+        }
+
+        private void DisableWriteCache_Click(object sender, RoutedEventArgs e)
+        {
+            ArrayActions.DisableDiskDataCache(sender);
+        }
+
+        private void AddDisk_Click(object sender, RoutedEventArgs e)
+        {
+            ArrayActions.AddDisk(sender);
+        }
+
+        private void CreateAnotherVolume_Click(object sender, RoutedEventArgs e)
+        {
+            ArrayActions.CreateAnotherVolume(sender);
+        }
+
+        private void MarkAsSpare_Click(object sender, RoutedEventArgs e)
+        {
+            DiskActions.MarkDiskAsSpare(sender);
+        }
+
+        private void ResetToAvailable_Click(object sender, RoutedEventArgs e)
+        {
+            DiskActions.ResetDiskToAvailable(sender);
+        }
+
+        private void Locate_Click(object sender, RoutedEventArgs e)
+        {
+            DiskActions.ActivatePort(sender);
         }
     }
 }

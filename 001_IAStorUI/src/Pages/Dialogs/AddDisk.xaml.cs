@@ -20,7 +20,8 @@ namespace IAStorUI.Pages.Dialogs
             long smallest = array.ArrayDisks.Select(d => d.Disk.TotalMB).DefaultIfEmpty(0).Min();
             DiskList.ItemsSource = Helper.AvailableDisks.Where(d => d.Disk.Usage == DiskUsage.Available &&
                                                                     d.Disk.State == DiskState.Normal &&
-                                                                    !d.Disk.SystemDisk && d.Disk.TotalMB >= smallest).ToList();
+                                                                    !d.Disk.SystemDisk && d.Disk.TotalMB >= smallest &&
+                                                                    d.Port != null && d.Port.Port.ControllerId == array.Array.ControllerId).ToList();
         }
 
         private void DiskList_SelectionChanged(object sender, SelectionChangedEventArgs e)
