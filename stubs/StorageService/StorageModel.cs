@@ -178,6 +178,7 @@ namespace StorageService
             }
             volume.AutoRebuild = false;
             volume.State = VolumeState.Normal;
+            mSyncs.Remove(volume.Id);
         }
 
         /// <summary>The health of the system follows its worst volume or disk; caches report their own state.</summary>
@@ -297,6 +298,7 @@ namespace StorageService
             volume.State = VolumeState.Rebuilding;
             volume.PercentComplete = 0;
             volume.AutoRebuild = auto;
+            mSyncs.Remove(volume.Id);
         }
 
         /// <summary>Makes an array of the disks and a volume of the given level on it.</summary>
@@ -387,6 +389,10 @@ namespace StorageService
                     return "ok";
                 case "smart":
                     disk(args[0]).SmartEvent = true;
+                    return "ok";
+                case "lock":
+                    // lock <disk> <password>: the disk is locked until the console unlocks it
+                    lockDisk(disk(args[0]), args[1]);
                     return "ok";
                 case "path-lost":
                     disk(args[0]).PathCount--;
@@ -479,6 +485,7 @@ namespace StorageService
                     mData.Arrays.Clear();
                     mData.Volumes.Clear();
                     mData.Nvms.Clear();
+                    mSyncs.Clear();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
                     return "ok";
