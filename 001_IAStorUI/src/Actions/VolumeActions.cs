@@ -34,7 +34,7 @@ namespace IAStorUI.Actions
             var popup = new SimplePopup(L10N.IAStorUI.REBUILD_TITLE,
                                         string.Format(CultureInfo.CurrentCulture, L10N.IAStorUI.REBUILD_TEXT, volume, target),
                                         "TroubleshootDisks", SimplePopupButton.YesNo);
-            popup.AddContentItem(SimplePopupIcon.Warning, L10N.IAStorUI.U_1_0_313);
+            popup.AddContentItem(SimplePopupIcon.Warning, L10N.IAStorUI.REBUILD_WARNING);
             popup.NoButton.IsDefault = true;
             popup.ShowDialog();
             if (popup.Result == SimplePopupResult.Yes)

@@ -16,7 +16,6 @@ namespace IAStorUI.Pages.Dialogs
             mDisk = disk;
             InitializeComponent();
             UnlockText.Text = string.Format(CultureInfo.CurrentCulture, L10N.IAStorUI.UNLOCK_TEXT, disk);
-            PasswordInput.Focus();
         }
 
         private void UnlockButton_Click(object sender, RoutedEventArgs e)
