@@ -180,6 +180,7 @@ namespace StorageService
             }
             volume.AutoRebuild = false;
             volume.State = VolumeState.Normal;
+            mSyncs.Remove(volume.Id);
         }
 
         /// <summary>The health of the system follows its worst volume or disk; caches report their own state.</summary>
@@ -299,6 +300,7 @@ namespace StorageService
             volume.State = VolumeState.Rebuilding;
             volume.PercentComplete = 0;
             volume.AutoRebuild = auto;
+            mSyncs.Remove(volume.Id);
         }
 
         /// <summary>Makes an array of the disks and a volume of the given level on it.</summary>
@@ -389,6 +391,10 @@ namespace StorageService
                     return "ok";
                 case "smart":
                     disk(args[0]).SmartEvent = true;
+                    return "ok";
+                case "lock":
+                    // lock <disk> <password>: the disk is locked until the console unlocks it
+                    lockDisk(disk(args[0]), args[1]);
                     return "ok";
                 case "path-lost":
                     disk(args[0]).PathCount--;
@@ -488,6 +494,7 @@ namespace StorageService
                     mData.Volumes.Clear();
                     mData.Nvms.Clear();
                     mData.EmailSettings = new IAStorUtil.Preferences.EmailSettings();
+                    mSyncs.Clear();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
                     pinning(new[] { "off" });
