@@ -456,6 +456,17 @@ namespace StorageService
                         State = NvmState.Normal
                     });
                     return "ok cache " + mData.Nvms.Last().Id;
+                case "nvcache":
+                    // nvcache on|off: the system can cache on a solid-state disk, or cannot
+                    if (args[0] != "on")
+                    {
+                        mData.Nvcaches.Clear();
+                    }
+                    else if (mData.Nvcaches.Count == 0)
+                    {
+                        mData.Nvcaches.Add(new NvcacheTable());
+                    }
+                    return "ok";
                 case "nvm-state":
                     nvm(args[0]).State = parse<NvmState>(args[1]);
                     return "ok";
@@ -479,6 +490,7 @@ namespace StorageService
                     mData.Arrays.Clear();
                     mData.Volumes.Clear();
                     mData.Nvms.Clear();
+                    mData.Nvcaches.Clear();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
                     return "ok";
@@ -505,6 +517,11 @@ namespace StorageService
             foreach (NvmTable n in mData.Nvms)
             {
                 text.AppendFormat(CultureInfo.InvariantCulture, "\ncache {0} device {1} {2}", n.Id, n.AssociatedDeviceId, n.State);
+            }
+            foreach (NvcacheTable c in mData.Nvcaches)
+            {
+                text.AppendFormat(CultureInfo.InvariantCulture, "\nssd cache on disk {0} volume {1} data {2} accelerates {3} {4}", c.CacheDiskId,
+                                  c.CacheVolumeId, c.DataVolumeId, c.AcceleratedDeviceId, c.NvcacheMode);
             }
             return text.ToString();
         }
