@@ -26,6 +26,7 @@ namespace IAStorUIHelper
         private readonly Dictionary<int, UIVolumeTable> mVolumes = new Dictionary<int, UIVolumeTable>();
         private bool mCanCreateVolume;
         private bool mCanSupportNVCaching;
+        private bool mCanSupportNvmCaching;
         private bool mCanChangeEmailSettings;
 
         private UIHelper()
@@ -89,6 +90,13 @@ namespace IAStorUIHelper
         {
             get { return mCanSupportNVCaching; }
             private set { setFlag(ref mCanSupportNVCaching, value, "CanSupportNVCaching"); }
+        }
+
+        /// <summary>The system has flash memory caches.</summary>
+        public bool CanSupportNvmCaching
+        {
+            get { return mCanSupportNvmCaching; }
+            private set { setFlag(ref mCanSupportNvmCaching, value, "CanSupportNvmCaching"); }
         }
 
         public bool CanChangeEmailSettings
@@ -212,6 +220,7 @@ namespace IAStorUIHelper
 
             CanCreateVolume = DataHelper.CanCreateVolume(data);
             CanSupportNVCaching = data.Nvcaches.Count > 0;
+            CanSupportNvmCaching = data.Nvms.Count > 0;
             CanChangeEmailSettings = data.EmailNotificationSupport;
             OnPropertyChanged("SysData");
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using IAStorUtil;
 using IAStorUtil.StorageAction;
@@ -52,6 +53,22 @@ namespace IAStorUIHelper
             {
                 return mHelper.AvailableDisks.Where(d => d.Disk.SolidState && d.Disk.Usage == DiskUsage.Available &&
                                                          d.Disk.State == DiskState.Normal).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The volumes, and the hard disks in no array, that the cache can accelerate, system ones
+        /// first; the volumes on the cache disk are left out.
+        /// </summary>
+        public Collection<BaseUITable> AccelerationItems
+        {
+            get
+            {
+                var volumes = mHelper.Arrays.Where(a => a.ArrayDisks.All(d => d.Id != Nvcache.CacheDiskId)).SelectMany(a => a.ArrayVolumes)
+                                     .Select(v => new { Item = (BaseUITable)v, System = v.Volume.SystemVolume });
+                var disks = mHelper.AvailableDisks.Where(d => !d.Disk.SolidState && d.Disk.Usage == DiskUsage.Available && d.Disk.State == DiskState.Normal)
+                                   .Select(d => new { Item = (BaseUITable)d, System = d.Disk.SystemDisk });
+                return new Collection<BaseUITable>(volumes.Concat(disks).OrderBy(i => !i.System).Select(i => i.Item).ToList());
             }
         }
 
