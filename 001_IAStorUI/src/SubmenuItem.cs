@@ -71,6 +71,11 @@ namespace IAStorUI
                                 visible = true;
                             }
                             break;
+
+                        case SubmenuVisibilityType.AccelerateFlash:
+                            //show menu item based upon whether the platform has flash memory caches
+                            visible = IAStorUIHelper.UIHelper.TheHelper.CanSupportNvmCaching;
+                            break;
                     }
                 }
 
@@ -87,7 +92,8 @@ namespace IAStorUI
         {
             // These names must match the helper's properties read by MenuVisible; a new capability
             // case needs its name added here.
-            if ((e.PropertyName == "CanChangeEmailSettings") || (e.PropertyName == "CanSupportNVCaching"))
+            if ((e.PropertyName == "CanChangeEmailSettings") || (e.PropertyName == "CanSupportNVCaching") ||
+                (e.PropertyName == "CanSupportNvmCaching"))
             {
                 // MenuVisible has no setter, so this notification is what makes bindings re-read
                 // the getter.

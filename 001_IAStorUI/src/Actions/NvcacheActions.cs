@@ -185,8 +185,8 @@ namespace IAStorUI.Actions
 
                 if (popup.Result == SimplePopupResult.Yes)
                 {
-                    // The Maximized button maps to NVC_ACCELERATION_FULL, and the Enhanced button
-                    // maps to NVC_ACCELERATION_ENHANCED.
+                    // The Maximized button maps to NVCacheMode.Maximized, and the Enhanced button
+                    // maps to NVCacheMode.Enhanced.
                     if (!nvcache.SwitchAccelerationModeAction(IAStorUtil.NVCacheMode.Maximized))
                     {
                         FailedAction.FailedActionMessage(null);

@@ -76,15 +76,15 @@ namespace IAStorUI.Pages
 
         private void ChangeMode_Click(object sender, RoutedEventArgs e)
         {
-            // The action taken matches the current mode: Maximized calls EnableMaximized, Enhanced
-            // calls EnableEnhanced; any other mode does nothing.
+            // The mode changes to the other one: Maximized calls EnableEnhanced, Enhanced calls
+            // EnableMaximized; any other mode does nothing.
             if (this.nvcache.Nvcache.NvcacheMode == NVCacheMode.Maximized)
             {
-                NvcacheActions.EnableMaximized(sender);
+                NvcacheActions.EnableEnhanced(sender);
             }
             else if (this.nvcache.Nvcache.NvcacheMode == NVCacheMode.Enhanced)
             {
-                NvcacheActions.EnableEnhanced(sender);
+                NvcacheActions.EnableMaximized(sender);
             }
         }
 
@@ -111,7 +111,7 @@ namespace IAStorUI.Pages
 
                     // Navigates to Status only when the Accelerate menu entry is now hidden and
                     // was the current page.
-                    if (!menuItem.IsVisible && accelerateMenuItem.IsCurrent)
+                    if (menuItem != null && !menuItem.IsVisible && accelerateMenuItem.IsCurrent)
                     {
                         mainWindow.ChangePage("Status");
                     }

@@ -362,13 +362,13 @@ namespace IAStorUI.Pages.Dialogs
             if (mAccelerationMode == IAStorUI.Actions.AccelerationMode.Full)
             {
                 IAStorUtil.StorageAction.NVCacheAction createCacheVolAction = new NVCacheAction();
-                // Smart mode needs a selected SSD. The constructor sets the first available one as
+                // Full mode needs a selected SSD. The constructor sets the first available one as
                 // the default.
                 createCacheVolAction.CacheDisk = (int)this.mSelectedSSDCache.Id;
 
                 // Matches the label of DefaultCacheSizeRadioButton, so that button's Content must
                 // stay identical to this literal.
-                if (this.mSelectedCacheSize.Equals("18.6 GB"))
+                if ("18.6 GB".Equals(this.mSelectedCacheSize))
                 {
                     createCacheVolAction.CacheSize = 19046;
                 }
