@@ -464,6 +464,17 @@ namespace StorageService
                         State = NvmState.Normal
                     });
                     return "ok cache " + mData.Nvms.Last().Id;
+                case "nvcache":
+                    // nvcache on|off: the system can cache on a solid-state disk, or cannot
+                    if (args[0] != "on")
+                    {
+                        mData.Nvcaches.Clear();
+                    }
+                    else if (mData.Nvcaches.Count == 0)
+                    {
+                        mData.Nvcaches.Add(new NvcacheTable());
+                    }
+                    return "ok";
                 case "nvm-state":
                     nvm(args[0]).State = parse<NvmState>(args[1]);
                     return "ok";
@@ -495,6 +506,7 @@ namespace StorageService
                     mData.Nvms.Clear();
                     mData.EmailSettings = new IAStorUtil.Preferences.EmailSettings();
                     mSyncs.Clear();
+                    mData.Nvcaches.Clear();
                     mData.ServerPlatform = false;
                     mData.EmailNotificationSupport = false;
                     pinning(new[] { "off" });
@@ -522,6 +534,11 @@ namespace StorageService
             foreach (NvmTable n in mData.Nvms)
             {
                 text.AppendFormat(CultureInfo.InvariantCulture, "\ncache {0} device {1} {2}", n.Id, n.AssociatedDeviceId, n.State);
+            }
+            foreach (NvcacheTable c in mData.Nvcaches)
+            {
+                text.AppendFormat(CultureInfo.InvariantCulture, "\nssd cache on disk {0} volume {1} data {2} accelerates {3} {4}", c.CacheDiskId,
+                                  c.CacheVolumeId, c.DataVolumeId, c.AcceleratedDeviceId, c.NvcacheMode);
             }
             return text.ToString();
         }
