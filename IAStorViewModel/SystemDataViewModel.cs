@@ -207,6 +207,7 @@ namespace IAStorViewModel
                     nonArrayDisks.Add(uiDisk);
                 }
                 UIHelper.Sync(uiController.NonArrayDisks, nonArrayDisks);
+                UIHelper.Sync(uiController.Disks, arrayDisks.Concat(nonArrayDisks).ToList());
 
                 foreach (PortViewModel port in ports)
                 {

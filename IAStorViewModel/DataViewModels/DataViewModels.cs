@@ -87,6 +87,7 @@ namespace IAStorViewModel.DataViewModels
             Arrays = new ObservableCollection<ArrayViewModel>();
             ArrayDisks = new ObservableCollection<DiskViewModel>();
             NonArrayDisks = new ObservableCollection<DiskViewModel>();
+            Disks = new ObservableCollection<DiskViewModel>();
         }
 
         public ControllerTable Controller
@@ -118,6 +119,9 @@ namespace IAStorViewModel.DataViewModels
 
         /// <summary>The controller's disks in no array.</summary>
         public ObservableCollection<DiskViewModel> NonArrayDisks { get; private set; }
+
+        /// <summary>Every disk of the controller, those of its arrays first: the server's tree of disks.</summary>
+        public ObservableCollection<DiskViewModel> Disks { get; private set; }
 
         public override int Id
         {

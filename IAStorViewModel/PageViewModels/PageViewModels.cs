@@ -55,11 +55,6 @@ namespace IAStorViewModel.PageViewModels
         }
     }
 
-    /// <summary>The server's home page: its volumes and the disks they sit on.</summary>
-    public class HomePageViewModel : BasePageViewModel
-    {
-    }
-
     public class StatusPageViewModel : BasePageViewModel
     {
     }
