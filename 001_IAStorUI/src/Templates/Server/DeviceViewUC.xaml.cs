@@ -4,11 +4,10 @@ using System.Windows.Controls;
 
 namespace IAStorUI.Templates.Server
 {
-    /// <summary>Where a disk's item stands in the disks' tree.</summary>
+    /// <summary>Where a related item stands in the disks' tree: the top of its item within the whole tree.</summary>
     public class TreeViewItemDescriptor
     {
         public double Offset { get; set; }
-        public int ActualHeightValue { get; set; }
         public TreeViewItem Item { get; set; }
     }
 
@@ -95,7 +94,7 @@ namespace IAStorUI.Templates.Server
 
             foreach (TreeViewItemDescriptor item in GetOffsets)
             {
-                if (((item.Offset + item.ActualHeightValue) - mMinimumPixelsToBeVisible) < verticalOffset)
+                if (((item.Offset + item.Item.ActualHeight) - mMinimumPixelsToBeVisible) < verticalOffset)
                 {
                     mNextItemToScrollUp = item.Item;
                     scrollUp = true;

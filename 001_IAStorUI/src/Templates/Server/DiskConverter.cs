@@ -176,10 +176,6 @@ namespace IAStorUI.Templates.Server
                 // An empty tree measures nothing and leaves the arrow flags as they were.
                 if (tv.Items.Count != 0)
                 {
-                    // Reset first so that if no presenter is found below, no arrow stays shown
-                    // from an earlier pass.
-                    DeviceViewUC.MustScrollUp = false;
-                    DeviceViewUC.MustScrollDown = false;
                     ScrollContentPresenter cp = null;
                     // Null until the first container is generated; nothing is measured until then.
                     TreeViewItem firstTvi = tv.ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem;

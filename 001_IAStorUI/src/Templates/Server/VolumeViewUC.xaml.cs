@@ -241,9 +241,8 @@ namespace IAStorUI.Templates.Server
                 //Setup our array scroll handling
                 ListView theListView = VolumeViewUC.GetListView;
 
-                // These clear the flags on DeviceViewUC, not on VolumeViewUC.
-                DeviceViewUC.MustScrollUp = false;
-                DeviceViewUC.MustScrollDown = false;
+                VolumeViewUC.MustScrollUp = false;
+                VolumeViewUC.MustScrollDown = false;
 
                 if (theListView.Items.Count > 0)
                 {
