@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using IAStorUtil;
 
@@ -8,29 +10,100 @@ namespace IAStorUIHelper
     {
         /// <summary>
         /// True when a new volume of this level can be made in one step: the system offers the
-        /// level, and a controller has a free volume slot and enough available disks for it.
+        /// level, and a controller has a free volume slot and the disks for it (see
+        /// <see cref="SimpleCreateDisks"/>).
         /// </summary>
         public static bool CanSimpleCreateVolumeOfType(SystemData data, RaidType type)
+        {
+            return SimpleCreateDisks(data, type) != null;
+        }
+
+        /// <summary>
+        /// The disks of a volume of this level made in one step, or null when none can be: on the
+        /// first controller with a free volume slot, the level's fewest disks among its usable
+        /// disks in no array other than the system disk, those without data and the largest first.
+        /// A recovery volume copies the system disk, its master and first in the list, to the
+        /// smallest other usable disk that is at least as large.
+        /// </summary>
+        public static List<DiskTable> SimpleCreateDisks(SystemData data, RaidType type)
         {
             RaidLevelTable level = data.RaidLevels.FirstOrDefault(r => r.RaidLevel == type);
             if (level == null)
             {
-                return false;
+                return null;
             }
 
             foreach (ControllerTable controller in data.Controllers)
             {
                 int volumes = data.Volumes.Count(v => controllerOfArray(data, v.ArrayId) == controller.Id);
-                int available = data.Disks.Count(d => d.Usage == DiskUsage.Available &&
-                                                      d.State == DiskState.Normal &&
-                                                      !d.SystemDisk &&
-                                                      controllerOfPort(data, d.PortId) == controller.Id);
-                if (volumes < controller.MaxVolumes && available >= level.MinDisks)
+                List<DiskTable> usable = data.Disks.Where(d => d.Usage == DiskUsage.Available &&
+                                                               d.State == DiskState.Normal &&
+                                                               controllerOfPort(data, d.PortId) == controller.Id).ToList();
+                List<DiskTable> disks;
+                if (type == RaidType.Recovery)
                 {
-                    return true;
+                    DiskTable master = usable.FirstOrDefault(d => d.SystemDisk);
+                    DiskTable copy = master == null ? null :
+                                     usable.Where(d => !d.SystemDisk && d.TotalMB >= master.TotalMB)
+                                           .OrderBy(d => d.HasData).ThenBy(d => d.TotalMB).FirstOrDefault();
+                    disks = copy == null ? new List<DiskTable>() : new List<DiskTable> { master, copy };
+                }
+                else
+                {
+                    disks = usable.Where(d => !d.SystemDisk).OrderBy(d => d.HasData).ThenByDescending(d => d.TotalMB)
+                                  .Take(level.MinDisks).ToList();
+                }
+                if (volumes < controller.MaxVolumes && disks.Count >= level.MinDisks)
+                {
+                    return disks;
                 }
             }
-            return false;
+            return null;
+        }
+
+        /// <summary>
+        /// The number of disks suits the level: at least its fewest, and exactly two for RAID 1 and
+        /// a recovery volume, four for RAID 10.
+        /// </summary>
+        public static bool DiskCountFits(RaidLevelTable level, int disks)
+        {
+            switch (level.RaidLevel)
+            {
+                case RaidType.Raid1:
+                case RaidType.Recovery:
+                    return disks == 2;
+                case RaidType.Raid10:
+                    return disks == 4;
+                default:
+                    return disks >= level.MinDisks;
+            }
+        }
+
+        /// <summary>The most (MB) that a volume of this level holds on disks of which the smallest has this size.</summary>
+        public static long VolumeCapacity(RaidType type, int disks, long smallestMB)
+        {
+            switch (type)
+            {
+                case RaidType.Raid0:
+                    return smallestMB * disks;
+                case RaidType.Raid5:
+                    return smallestMB * (disks - 1);
+                default:
+                    return smallestMB * (disks / 2);
+            }
+        }
+
+        /// <summary>The first name Volume_NNNN that no volume has.</summary>
+        public static string NewVolumeName(SystemData data)
+        {
+            for (int i = 0; ; i++)
+            {
+                string name = "Volume_" + i.ToString("0000", CultureInfo.InvariantCulture);
+                if (!data.Volumes.Any(v => v.VolumeName == name))
+                {
+                    return name;
+                }
+            }
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace IAStorUIHelper.CreateVolume
                 helper.AvailableDisks.Where(d => d.Disk.Usage == DiskUsage.Available && d.Disk.State == DiskState.Normal));
             SelectedDisks = new ObservableCollection<UIDiskTable>();
             SelectedDisks.CollectionChanged += (sender, e) => changed();
-            mVolumeName = "Volume_" + helper.SysData.Volumes.Count.ToString("0000", System.Globalization.CultureInfo.InvariantCulture);
+            mVolumeName = DataHelper.NewVolumeName(helper.SysData);
             mSelectedRaidLevelView = RaidLevels.FirstOrDefault();
         }
 
@@ -116,14 +116,19 @@ namespace IAStorUIHelper.CreateVolume
             }
         }
 
-        /// <summary>The choices make a volume: a level, enough disks for it, and a name.</summary>
+        /// <summary>
+        /// The choices make a volume: a level, the number of disks it takes, and a name; a kept
+        /// disk among them, which a recovery volume (its master) and the system disk need.
+        /// </summary>
         public bool CanCreate
         {
             get
             {
                 RaidLevelTable chosen = level;
-                return chosen != null && SelectedDisks.Count >= chosen.MinDisks && !string.IsNullOrWhiteSpace(VolumeName) &&
-                       (KeepDataDisk == null || SelectedDisks.Contains(KeepDataDisk));
+                return chosen != null && DataHelper.DiskCountFits(chosen, SelectedDisks.Count) && !string.IsNullOrWhiteSpace(VolumeName) &&
+                       (KeepDataDisk == null || SelectedDisks.Contains(KeepDataDisk)) &&
+                       (KeepDataDisk != null || chosen.RaidLevel != RaidType.Recovery) &&
+                       SelectedDisks.All(d => !d.Disk.SystemDisk || d == KeepDataDisk);
             }
         }
 
@@ -140,7 +145,7 @@ namespace IAStorUIHelper.CreateVolume
                 Name = VolumeName,
                 RaidType = level.RaidLevel,
                 DiskIds = SelectedDisks.Select(d => d.Id).ToArray(),
-                SizeMB = Percentage >= 100 ? 0 : (long)(smallest * SelectedDisks.Count * Percentage / 100),
+                SizeMB = Percentage >= 100 ? 0 : (long)(DataHelper.VolumeCapacity(level.RaidLevel, SelectedDisks.Count, smallest) * Percentage / 100),
                 KeepDataDiskId = KeepDataDisk == null ? -1 : KeepDataDisk.Id
             };
             return UIHelper.TheHelper.ApplyAction(ref action);

@@ -1,4 +1,5 @@
 // Stand-in for the storage driver: creating volumes.
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using IAStorUtil;
@@ -11,11 +12,16 @@ namespace StorageService
         /// <summary>
         /// A volume on a new array of disks in no array, or in an array's free space. The disks'
         /// data is lost but for the disk whose data the volume keeps: the volume then migrates that
-        /// data in. A RAID 5 volume initializes in the background.
+        /// data in. A RAID 5 volume initializes in the background. Refused: a name that is taken,
+        /// a controller with no free volume slot, a number of disks that does not suit the level,
+        /// disks on two controllers, a recovery volume without its master (the kept disk) or in an
+        /// array's free space, a system disk whose data is not kept, a kept disk larger than
+        /// another member or a volume smaller than it, and an array with a disk that is not normal.
         /// </summary>
         private bool apply(VolumeCreate action)
         {
-            if (string.IsNullOrWhiteSpace(action.Name) || mData.Volumes.Any(v => v.VolumeName == action.Name))
+            RaidLevelTable level = mData.RaidLevels.FirstOrDefault(r => r.RaidLevel == action.RaidType);
+            if (level == null || string.IsNullOrWhiteSpace(action.Name) || mData.Volumes.Any(v => v.VolumeName == action.Name))
             {
                 return false;
             }
@@ -24,8 +30,8 @@ namespace StorageService
             if (action.ArrayId >= 0)
             {
                 ArrayTable array = mData.GetArrayById(action.ArrayId);
-                if (array == null || array.FreeSize <= 0 || !hasFreeSlot(array.ControllerId) ||
-                    array.DiskIds.Count < mData.RaidLevels.First(r => r.RaidLevel == action.RaidType).MinDisks)
+                if (array == null || array.FreeSize <= 0 || !hasFreeSlot(array.ControllerId) || action.RaidType == RaidType.Recovery ||
+                    !fits(level, array.DiskIds.Count) || array.DiskIds.Any(id => mData.GetDiskById(id).State != DiskState.Normal))
                 {
                     return false;
                 }
@@ -36,7 +42,7 @@ namespace StorageService
                     Id = nextDeviceId(),
                     ArrayId = array.Id,
                     VolumeName = action.Name,
-                    RaidLevelId = mData.RaidLevels.First(r => r.RaidLevel == action.RaidType).Id,
+                    RaidLevelId = level.Id,
                     SizeMB = size,
                     SystemVolume = false
                 };
@@ -44,14 +50,23 @@ namespace StorageService
             }
             else
             {
-                if (action.DiskIds == null || action.DiskIds.Length == 0 ||
-                    !hasFreeSlot(mData.GetPortById(disk(action.DiskIds[0].ToString(CultureInfo.InvariantCulture)).PortId).ControllerId) ||
-                    (action.KeepDataDiskId >= 0 && !action.DiskIds.Contains(action.KeepDataDiskId)))
+                if (action.DiskIds == null || !fits(level, action.DiskIds.Length))
+                {
+                    return false;
+                }
+                List<DiskTable> disks = action.DiskIds.Select(id => disk(id.ToString(CultureInfo.InvariantCulture))).ToList();
+                DiskTable kept = disks.FirstOrDefault(d => d.Id == action.KeepDataDiskId);
+                if (disks.Select(d => mData.GetPortById(d.PortId).ControllerId).Distinct().Count() != 1 ||
+                    !hasFreeSlot(mData.GetPortById(disks[0].PortId).ControllerId) ||
+                    (action.KeepDataDiskId >= 0 && kept == null) ||
+                    (action.RaidType == RaidType.Recovery && kept == null) ||
+                    disks.Any(d => d.SystemDisk && d != kept) ||
+                    (kept != null && (disks.Any(d => d.TotalMB < kept.TotalMB) || (action.SizeMB > 0 && action.SizeMB < kept.TotalMB))))
                 {
                     return false;
                 }
                 volume = createVolume(action.Name, action.RaidType, action.DiskIds, action.SizeMB);
-                foreach (DiskTable member in mData.Disks.Where(d => d.ArrayId == volume.ArrayId && d.Id != action.KeepDataDiskId))
+                foreach (DiskTable member in disks.Where(d => d != kept))
                 {
                     member.HasData = false;
                 }
@@ -61,6 +76,21 @@ namespace StorageService
                            action.RaidType == RaidType.Raid5 ? VolumeState.BgInit : VolumeState.Normal;
             action.VolumeId = volume.Id;
             return true;
+        }
+
+        /// <summary>The number of disks suits the level: exactly two for RAID 1 and recovery, four for RAID 10.</summary>
+        private static bool fits(RaidLevelTable level, int disks)
+        {
+            switch (level.RaidLevel)
+            {
+                case RaidType.Raid1:
+                case RaidType.Recovery:
+                    return disks == 2;
+                case RaidType.Raid10:
+                    return disks == 4;
+                default:
+                    return disks >= level.MinDisks;
+            }
         }
 
         /// <summary>The controller takes another volume.</summary>
