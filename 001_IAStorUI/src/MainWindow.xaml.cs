@@ -420,6 +420,12 @@ namespace IAStorUI
                                 HelpMediator.Launch(null);
 
                             }
+                            else if (selectedPage.MenuClickCmd != null)
+                            {
+                                // A page with a menu command (Create opens its wizard) is not
+                                // shown either: the current page stays.
+                                selectedPage.MenuClickCmd.Execute(null);
+                            }
                             else
                             {
                                 // Set values of Previous and Current.

@@ -2,7 +2,10 @@ using System.ComponentModel;
 
 namespace IAStorViewModel.ControlViewModels
 {
-    /// <summary>One choice among several, shown as a radio button, standing for the object it chooses.</summary>
+    /// <summary>
+    /// One choice, standing for the object it chooses: shown as a radio button where one of several
+    /// is chosen, as a check box where several may be.
+    /// </summary>
     public class RadioButtonView : INotifyPropertyChanged
     {
         private bool mIsChecked;
@@ -18,6 +21,7 @@ namespace IAStorViewModel.ControlViewModels
         /// <summary>What the choice stands for.</summary>
         public object AssociatedObject { get; private set; }
 
+        /// <summary>What the choice shows; null for the choice of nothing.</summary>
         public string Text { get; private set; }
 
         public bool IsChecked

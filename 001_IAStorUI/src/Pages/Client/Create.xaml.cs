@@ -79,6 +79,12 @@ namespace IAStorUI.Pages.Client
 
         private void CreateDataViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // The wizard's create has been sent: the user is told how it went.
+            CreateWizardViewModel data = sender as CreateWizardViewModel;
+            if (data != null && e.PropertyName == "VolumeCreated")
+            {
+                Actions.CreateActions.ShowResult(data.VolumeCreated == true, data.CreateVolumeData.ProposedArray);
+            }
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace IAStorUI.Pages.Dialogs
    
         private void BasePopup_Unloaded(object sender, RoutedEventArgs e)
         {
-            ProposedNewArrayViewModel data = sender as ProposedNewArrayViewModel;
+            ProposedNewArrayViewModel data = DataContext as ProposedNewArrayViewModel;
             if (data != null)
             {
                data.Dispose();
