@@ -61,38 +61,6 @@ namespace IAStorUIHelper
             return null;
         }
 
-        /// <summary>
-        /// The number of disks suits the level: at least its fewest, and exactly two for RAID 1 and
-        /// a recovery volume, four for RAID 10.
-        /// </summary>
-        public static bool DiskCountFits(RaidLevelTable level, int disks)
-        {
-            switch (level.RaidLevel)
-            {
-                case RaidType.Raid1:
-                case RaidType.Recovery:
-                    return disks == 2;
-                case RaidType.Raid10:
-                    return disks == 4;
-                default:
-                    return disks >= level.MinDisks;
-            }
-        }
-
-        /// <summary>The most (MB) that a volume of this level holds on disks of which the smallest has this size.</summary>
-        public static long VolumeCapacity(RaidType type, int disks, long smallestMB)
-        {
-            switch (type)
-            {
-                case RaidType.Raid0:
-                    return smallestMB * disks;
-                case RaidType.Raid5:
-                    return smallestMB * (disks - 1);
-                default:
-                    return smallestMB * (disks / 2);
-            }
-        }
-
         /// <summary>The first name Volume_NNNN that no volume has.</summary>
         public static string NewVolumeName(SystemData data)
         {

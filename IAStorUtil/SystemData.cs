@@ -185,6 +185,38 @@ namespace IAStorUtil
         public RaidType RaidLevel { get; set; }
         public bool IsRedundant { get; set; }
         public int MinDisks { get; set; }
+
+        /// <summary>
+        /// The number of disks suits the level: at least its fewest, and exactly two for RAID 1 and
+        /// a recovery volume, four for RAID 10.
+        /// </summary>
+        public bool FitsDiskCount(int disks)
+        {
+            switch (RaidLevel)
+            {
+                case RaidType.Raid1:
+                case RaidType.Recovery:
+                    return disks == 2;
+                case RaidType.Raid10:
+                    return disks == 4;
+                default:
+                    return disks >= MinDisks;
+            }
+        }
+
+        /// <summary>The most (MB) that a volume of this level holds on this many disks, of which the smallest has this size.</summary>
+        public long Capacity(int disks, long smallestMB)
+        {
+            switch (RaidLevel)
+            {
+                case RaidType.Raid0:
+                    return smallestMB * disks;
+                case RaidType.Raid5:
+                    return smallestMB * (disks - 1);
+                default:
+                    return smallestMB * (disks / 2);
+            }
+        }
     }
 
     [Serializable]

@@ -125,7 +125,7 @@ namespace IAStorUIHelper.CreateVolume
             get
             {
                 RaidLevelTable chosen = level;
-                return chosen != null && DataHelper.DiskCountFits(chosen, SelectedDisks.Count) && !string.IsNullOrWhiteSpace(VolumeName) &&
+                return chosen != null && chosen.FitsDiskCount(SelectedDisks.Count) && !string.IsNullOrWhiteSpace(VolumeName) &&
                        (KeepDataDisk == null || SelectedDisks.Contains(KeepDataDisk)) &&
                        (KeepDataDisk != null || chosen.RaidLevel != RaidType.Recovery) &&
                        SelectedDisks.All(d => !d.Disk.SystemDisk || d == KeepDataDisk);
@@ -145,7 +145,7 @@ namespace IAStorUIHelper.CreateVolume
                 Name = VolumeName,
                 RaidType = level.RaidLevel,
                 DiskIds = SelectedDisks.Select(d => d.Id).ToArray(),
-                SizeMB = Percentage >= 100 ? 0 : (long)(DataHelper.VolumeCapacity(level.RaidLevel, SelectedDisks.Count, smallest) * Percentage / 100),
+                SizeMB = Percentage >= 100 ? 0 : (long)(level.Capacity(SelectedDisks.Count, smallest) * Percentage / 100),
                 KeepDataDiskId = KeepDataDisk == null ? -1 : KeepDataDisk.Id
             };
             return UIHelper.TheHelper.ApplyAction(ref action);

@@ -126,16 +126,14 @@ namespace IAStorViewModel.CreateVolume
             ArrayModel.ControllerId = system.SystemData.GetPortById(disks[0].PortId).ControllerId;
             Controller = system.Controllers.First(c => c.Id == ArrayModel.ControllerId);
             KeepDataDisk = type == RaidType.Recovery ? Disks[0] : null;
-            ArrayModel.SizeMB = ArrayModel.FreeSize = DataHelper.VolumeCapacity(type, disks.Count, disks.Min(d => d.TotalMB));
-            Propose(system.SystemData.RaidLevels.First(r => r.RaidLevel == type), DataHelper.NewVolumeName(system.SystemData), ArrayModel.SizeMB);
+            RaidLevelTable level = system.SystemData.RaidLevels.First(r => r.RaidLevel == type);
+            ArrayModel.SizeMB = ArrayModel.FreeSize = level.Capacity(disks.Count, disks.Min(d => d.TotalMB));
+            Propose(level, DataHelper.NewVolumeName(system.SystemData), ArrayModel.SizeMB);
         }
 
         public void Dispose()
         {
-            foreach (DiskViewModel disk in Disks)
-            {
-                disk.CreatePageContext = false;
-            }
+            ClearMarks();
         }
     }
 

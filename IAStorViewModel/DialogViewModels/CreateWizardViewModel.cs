@@ -144,7 +144,7 @@ namespace IAStorViewModel.DialogViewModels
 
         public bool DiskCountFits
         {
-            get { return Level != null && DataHelper.DiskCountFits(Level, ProposedArray.Disks.Count); }
+            get { return Level != null && Level.FitsDiskCount(ProposedArray.Disks.Count); }
         }
 
         /// <summary>The volume has a size, and a kept disk's data fits on each of the other disks.</summary>
@@ -297,7 +297,7 @@ namespace IAStorViewModel.DialogViewModels
             RaidLevelTable level = Level;
             if (controller != null)
             {
-                foreach (DiskViewModel disk in controller.NonArrayDisks.Where(d => d.Disk.Usage == DiskUsage.Available && d.Disk.State == DiskState.Normal))
+                foreach (DiskViewModel disk in controller.NonArrayDisks.Where(usable))
                 {
                     Disks.Add(choice(disk, disk.ToString(), before.Contains(disk), diskChosen));
                 }
@@ -337,7 +337,7 @@ namespace IAStorViewModel.DialogViewModels
                     array.Disks.Add(disk);
                 }
                 array.ArrayModel.SizeMB = array.ArrayModel.FreeSize = level == null || disks.Count == 0 ? 0 :
-                    DataHelper.VolumeCapacity(level.RaidLevel, disks.Count, disks.Min(d => d.Disk.TotalMB));
+                    level.Capacity(disks.Count, disks.Min(d => d.Disk.TotalMB));
             }
             fillKeepChoices(array, level);
             ProposedArray = array;
@@ -373,6 +373,12 @@ namespace IAStorViewModel.DialogViewModels
             }
         }
 
+        /// <summary>A disk in no array that a volume can take.</summary>
+        private static bool usable(DiskViewModel disk)
+        {
+            return disk.Disk.Usage == DiskUsage.Available && disk.Disk.State == DiskState.Normal;
+        }
+
         private bool hasFreeSlot(ControllerViewModel controller)
         {
             return controller.Arrays.Sum(a => a.ArrayVolumes.Count) < controller.Controller.MaxVolumes;
@@ -382,7 +388,7 @@ namespace IAStorViewModel.DialogViewModels
         private static bool arrayFits(ArrayViewModel array, RaidLevelTable level)
         {
             return level.RaidLevel != RaidType.Recovery && array.ArrayModel.FreeSize > 0 &&
-                   DataHelper.DiskCountFits(level, array.ArrayDisks.Count) &&
+                   level.FitsDiskCount(array.ArrayDisks.Count) &&
                    array.ArrayDisks.All(d => d.Disk.State == DiskState.Normal);
         }
 
@@ -390,7 +396,7 @@ namespace IAStorViewModel.DialogViewModels
         {
             ControllerViewModel controller = Controller;
             return controller != null &&
-                   (controller.NonArrayDisks.Count(d => d.Disk.Usage == DiskUsage.Available && d.Disk.State == DiskState.Normal) >= level.MinDisks ||
+                   (controller.NonArrayDisks.Count(usable) >= level.MinDisks ||
                     controller.Arrays.Any(a => arrayFits(a, level)));
         }
     }

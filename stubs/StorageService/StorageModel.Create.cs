@@ -31,7 +31,7 @@ namespace StorageService
             {
                 ArrayTable array = mData.GetArrayById(action.ArrayId);
                 if (array == null || array.FreeSize <= 0 || !hasFreeSlot(array.ControllerId) || action.RaidType == RaidType.Recovery ||
-                    !fits(level, array.DiskIds.Count) || array.DiskIds.Any(id => mData.GetDiskById(id).State != DiskState.Normal))
+                    !level.FitsDiskCount(array.DiskIds.Count) || array.DiskIds.Any(id => mData.GetDiskById(id).State != DiskState.Normal))
                 {
                     return false;
                 }
@@ -50,7 +50,7 @@ namespace StorageService
             }
             else
             {
-                if (action.DiskIds == null || !fits(level, action.DiskIds.Length))
+                if (action.DiskIds == null || !level.FitsDiskCount(action.DiskIds.Length))
                 {
                     return false;
                 }
@@ -76,21 +76,6 @@ namespace StorageService
                            action.RaidType == RaidType.Raid5 ? VolumeState.BgInit : VolumeState.Normal;
             action.VolumeId = volume.Id;
             return true;
-        }
-
-        /// <summary>The number of disks suits the level: exactly two for RAID 1 and recovery, four for RAID 10.</summary>
-        private static bool fits(RaidLevelTable level, int disks)
-        {
-            switch (level.RaidLevel)
-            {
-                case RaidType.Raid1:
-                case RaidType.Recovery:
-                    return disks == 2;
-                case RaidType.Raid10:
-                    return disks == 4;
-                default:
-                    return disks >= level.MinDisks;
-            }
         }
 
         /// <summary>The controller takes another volume.</summary>

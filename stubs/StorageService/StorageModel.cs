@@ -316,11 +316,7 @@ namespace StorageService
                 DiskIds = disks.Select(d => d.Id).ToList()
             };
             array.Name = "Array_" + array.Id.ToString("0000", CultureInfo.InvariantCulture);
-            long smallest = disks.Min(d => d.TotalMB);
-            int dataDisks = type == RaidType.Raid0 ? disks.Count :
-                            type == RaidType.Raid5 ? disks.Count - 1 :
-                            disks.Count / 2;
-            array.SizeMB = smallest * dataDisks;
+            array.SizeMB = level.Capacity(disks.Count, disks.Min(d => d.TotalMB));
             long size = sizeMB <= 0 || sizeMB > array.SizeMB ? array.SizeMB : sizeMB;
             array.FreeSize = array.SizeMB - size;
             mData.Arrays.Add(array);
