@@ -14,9 +14,10 @@ namespace StorageService
         /// data is lost but for the disk whose data the volume keeps: the volume then migrates that
         /// data in. A RAID 5 volume initializes in the background. Refused: a name that is taken,
         /// a controller with no free volume slot, a number of disks that does not suit the level,
-        /// disks on two controllers, a recovery volume without its master (the kept disk) or in an
-        /// array's free space, a system disk whose data is not kept, a kept disk larger than
-        /// another member or a volume smaller than it, and an array with a disk that is not normal.
+        /// disks on two controllers, a recovery volume without its master (the kept disk), a
+        /// recovery volume or a kept disk in an array's free space, a system disk whose data is not
+        /// kept, a kept disk larger than another member or a volume smaller than it, and an array
+        /// with a disk that is not normal.
         /// </summary>
         private bool apply(VolumeCreate action)
         {
@@ -30,7 +31,8 @@ namespace StorageService
             if (action.ArrayId >= 0)
             {
                 ArrayTable array = mData.GetArrayById(action.ArrayId);
-                if (array == null || array.FreeSize <= 0 || !hasFreeSlot(array.ControllerId) || action.RaidType == RaidType.Recovery ||
+                if (array == null || array.FreeSize <= 0 || !hasFreeSlot(array.ControllerId) ||
+                    action.RaidType == RaidType.Recovery || action.KeepDataDiskId >= 0 ||
                     !level.FitsDiskCount(array.DiskIds.Count) || array.DiskIds.Any(id => mData.GetDiskById(id).State != DiskState.Normal))
                 {
                     return false;
