@@ -126,7 +126,23 @@ namespace Tests
         public T OnUi<T>(Func<T> read)
         {
             T result = default(T);
-            mUi.Send(state => result = read(), null);
+            Exception failure = null;
+            mUi.Send(state =>
+            {
+                try
+                {
+                    result = read();
+                }
+                catch (Exception ex)
+                {
+                    // the test learns of it on its own thread
+                    failure = ex;
+                }
+            }, null);
+            if (failure != null)
+            {
+                throw new AggregateException(failure);
+            }
             return result;
         }
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using IAStorUI.Pages.Common;
 using IntelVisualDesign;
 
@@ -16,22 +15,11 @@ namespace IAStorUI
             HelpMediator.Launch(topic);
         }
 
-        /// <summary>A page's menu entry: a page with a menu command runs it; any other page is shown.</summary>
+        /// <summary>A page's menu entry chooses the page.</summary>
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
             var page = ((FrameworkElement)sender).DataContext as BasePage;
-            if (page == null)
-            {
-                return;
-            }
-            if (page.MenuClickCmd != null)
-            {
-                if (page.MenuClickCmd.CanExecute(null))
-                {
-                    page.MenuClickCmd.Execute(null);
-                }
-            }
-            else
+            if (page != null)
             {
                 SelectPage(page);
             }
