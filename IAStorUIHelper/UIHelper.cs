@@ -162,22 +162,22 @@ namespace IAStorUIHelper
             SysData = data;
             foreach (PortTable port in data.Ports)
             {
-                row(mPorts, port.Id, () => new UIPortTable()).Port = port;
+                Row(mPorts, port.Id, () => new UIPortTable()).Port = port;
             }
-            removeGone(mPorts, data.Ports.Select(p => p.Id));
-            removeGone(mVolumes, data.Volumes.Select(v => v.Id));
-            removeGone(mArrays, data.Arrays.Select(a => a.Id));
-            removeGone(mDisks, data.Disks.Select(d => d.Id));
+            Prune(mPorts, data.Ports.Select(p => p.Id));
+            Prune(mVolumes, data.Volumes.Select(v => v.Id));
+            Prune(mArrays, data.Arrays.Select(a => a.Id));
+            Prune(mDisks, data.Disks.Select(d => d.Id));
 
             var arrays = new List<UIArrayTable>();
             foreach (ArrayTable array in data.Arrays)
             {
-                UIArrayTable uiArray = row(mArrays, array.Id, () => new UIArrayTable());
+                UIArrayTable uiArray = Row(mArrays, array.Id, () => new UIArrayTable());
                 uiArray.Array = array;
                 var disks = new List<UIArrayDiskTable>();
                 foreach (DiskTable disk in data.Disks.Where(d => d.ArrayId == array.Id))
                 {
-                    UIArrayDiskTable uiDisk = row(mDisks, disk.Id, () => new UIArrayDiskTable()) as UIArrayDiskTable;
+                    UIArrayDiskTable uiDisk = Row(mDisks, disk.Id, () => new UIArrayDiskTable()) as UIArrayDiskTable;
                     if (uiDisk == null)
                     {
                         mDisks[disk.Id] = uiDisk = new UIArrayDiskTable();
@@ -193,7 +193,7 @@ namespace IAStorUIHelper
                 {
                     RaidLevelTable level = data.GetRaidLevelById(volume.RaidLevelId);
                     bool recovery = level.RaidLevel == RaidType.Recovery;
-                    UIVolumeTable uiVolume = row(mVolumes, volume.Id, () => recovery ? new UIRecoveryVolumeTable() : new UIVolumeTable());
+                    UIVolumeTable uiVolume = Row(mVolumes, volume.Id, () => recovery ? new UIRecoveryVolumeTable() : new UIVolumeTable());
                     if ((uiVolume is UIRecoveryVolumeTable) != recovery)
                     {
                         mVolumes[volume.Id] = uiVolume = recovery ? new UIRecoveryVolumeTable() : new UIVolumeTable();
@@ -211,7 +211,7 @@ namespace IAStorUIHelper
             var available = new List<UIDiskTable>();
             foreach (DiskTable disk in data.Disks.Where(d => d.ArrayId < 0))
             {
-                UIDiskTable uiDisk = row(mDisks, disk.Id, () => new UIDiskTable());
+                UIDiskTable uiDisk = Row(mDisks, disk.Id, () => new UIDiskTable());
                 if (uiDisk is UIArrayDiskTable)
                 {
                     mDisks[disk.Id] = uiDisk = new UIDiskTable();
@@ -240,7 +240,8 @@ namespace IAStorUIHelper
             uiDisk.Disk = disk;
         }
 
-        private static T row<T>(Dictionary<int, T> rows, int id, Func<T> create)
+        /// <summary>The row of this id, made by <paramref name="create"/> when there is none yet.</summary>
+        public static T Row<T>(Dictionary<int, T> rows, int id, Func<T> create)
         {
             T found;
             if (!rows.TryGetValue(id, out found))
@@ -250,7 +251,8 @@ namespace IAStorUIHelper
             return found;
         }
 
-        private static void removeGone<T>(Dictionary<int, T> rows, IEnumerable<int> ids)
+        /// <summary>Forgets the rows whose ids are not among these.</summary>
+        public static void Prune<T>(Dictionary<int, T> rows, IEnumerable<int> ids)
         {
             foreach (int gone in rows.Keys.Except(ids).ToList())
             {

@@ -129,23 +129,23 @@ namespace IAStorViewModel
         public void Update(SystemData data)
         {
             SystemData = data;
-            prune(mControllers, data.Controllers.Select(c => c.Id));
-            prune(mPorts, data.Ports.Select(p => p.Id));
-            prune(mDisks, data.Disks.Select(d => d.Id));
-            prune(mArrays, data.Arrays.Select(a => a.Id));
-            prune(mVolumes, data.Volumes.Select(v => v.Id));
+            UIHelper.Prune(mControllers, data.Controllers.Select(c => c.Id));
+            UIHelper.Prune(mPorts, data.Ports.Select(p => p.Id));
+            UIHelper.Prune(mDisks, data.Disks.Select(d => d.Id));
+            UIHelper.Prune(mArrays, data.Arrays.Select(a => a.Id));
+            UIHelper.Prune(mVolumes, data.Volumes.Select(v => v.Id));
 
             var controllers = new List<ControllerViewModel>();
             var allArrays = new List<ArrayViewModel>();
             foreach (ControllerTable controller in data.Controllers)
             {
-                ControllerViewModel uiController = row(mControllers, controller.Id, () => new ControllerViewModel());
+                ControllerViewModel uiController = UIHelper.Row(mControllers, controller.Id, () => new ControllerViewModel());
                 uiController.Controller = controller;
 
                 var ports = new List<PortViewModel>();
                 foreach (PortTable port in data.Ports.Where(p => p.ControllerId == controller.Id))
                 {
-                    PortViewModel uiPort = row(mPorts, port.Id, () => new PortViewModel());
+                    PortViewModel uiPort = UIHelper.Row(mPorts, port.Id, () => new PortViewModel());
                     uiPort.Port = port;
                     ports.Add(uiPort);
                 }
@@ -155,13 +155,13 @@ namespace IAStorViewModel
                 var arrayDisks = new List<DiskViewModel>();
                 foreach (ArrayTable array in data.Arrays.Where(a => a.ControllerId == controller.Id))
                 {
-                    ArrayViewModel uiArray = row(mArrays, array.Id, () => new ArrayViewModel());
+                    ArrayViewModel uiArray = UIHelper.Row(mArrays, array.Id, () => new ArrayViewModel());
                     uiArray.ArrayModel = array;
                     uiArray.Controller = uiController;
                     var members = new List<ArrayDiskViewModel>();
                     foreach (DiskTable disk in data.Disks.Where(d => d.ArrayId == array.Id))
                     {
-                        var uiDisk = row(mDisks, disk.Id, () => new ArrayDiskViewModel()) as ArrayDiskViewModel;
+                        var uiDisk = UIHelper.Row(mDisks, disk.Id, () => new ArrayDiskViewModel()) as ArrayDiskViewModel;
                         if (uiDisk == null)
                         {
                             mDisks[disk.Id] = uiDisk = new ArrayDiskViewModel();
@@ -177,7 +177,7 @@ namespace IAStorViewModel
                     {
                         RaidLevelTable level = data.GetRaidLevelById(volume.RaidLevelId);
                         bool recovery = level.RaidLevel == RaidType.Recovery;
-                        VolumeViewModel uiVolume = row(mVolumes, volume.Id, () => recovery ? new RecoveryVolumeViewModel() : new VolumeViewModel());
+                        VolumeViewModel uiVolume = UIHelper.Row(mVolumes, volume.Id, () => recovery ? new RecoveryVolumeViewModel() : new VolumeViewModel());
                         if ((uiVolume is RecoveryVolumeViewModel) != recovery)
                         {
                             mVolumes[volume.Id] = uiVolume = recovery ? new RecoveryVolumeViewModel() : new VolumeViewModel();
@@ -199,7 +199,7 @@ namespace IAStorViewModel
                 var nonArrayDisks = new List<DiskViewModel>();
                 foreach (DiskTable disk in data.Disks.Where(d => d.ArrayId < 0 && ports.Any(p => p.Id == d.PortId)))
                 {
-                    DiskViewModel uiDisk = row(mDisks, disk.Id, () => new DiskViewModel());
+                    DiskViewModel uiDisk = UIHelper.Row(mDisks, disk.Id, () => new DiskViewModel());
                     if (uiDisk is ArrayDiskViewModel)
                     {
                         mDisks[disk.Id] = uiDisk = new DiskViewModel();
@@ -237,24 +237,6 @@ namespace IAStorViewModel
             ShowNgsaOptionInMenu = data.Pinning != null && data.Pinning.Supported;
             OnPropertyChanged("SystemData");
             MenuRelayCommand.RequeryAll();
-        }
-
-        private static T row<T>(Dictionary<int, T> rows, int id, Func<T> create)
-        {
-            T found;
-            if (!rows.TryGetValue(id, out found))
-            {
-                rows[id] = found = create();
-            }
-            return found;
-        }
-
-        private static void prune<T>(Dictionary<int, T> rows, IEnumerable<int> ids)
-        {
-            foreach (int gone in rows.Keys.Except(ids).ToList())
-            {
-                rows.Remove(gone);
-            }
         }
     }
 }

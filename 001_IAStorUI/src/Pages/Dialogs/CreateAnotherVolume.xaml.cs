@@ -17,11 +17,9 @@ namespace IAStorUI.Pages.Dialogs
         {
             mArray = array;
             InitializeComponent();
-            NameInput.Text = "Volume_" + Helper.SysData.Volumes.Count.ToString("0000", CultureInfo.InvariantCulture);
+            NameInput.Text = DataHelper.NewVolumeName(Helper.SysData);
             int disks = array.ArrayDisks.Count;
-            LevelChoice.ItemsSource = Helper.SysData.RaidLevels.Where(r => r.RaidLevel != RaidType.Recovery && r.MinDisks <= disks &&
-                                                                           (r.RaidLevel != RaidType.Raid1 || disks == 2) &&
-                                                                           (r.RaidLevel != RaidType.Raid10 || disks == 4))
+            LevelChoice.ItemsSource = Helper.SysData.RaidLevels.Where(r => r.RaidLevel != RaidType.Recovery && r.FitsDiskCount(disks))
                                                                .Select(r => r.RaidLevel).ToList();
             LevelChoice.SelectedIndex = 0;
             SizeInput.Maximum = System.Math.Max(1, array.Array.FreeSize / 1024);
