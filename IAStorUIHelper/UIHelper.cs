@@ -99,6 +99,12 @@ namespace IAStorUIHelper
             private set { setFlag(ref mCanSupportNvmCaching, value, "CanSupportNvmCaching"); }
         }
 
+        /// <summary>The system offers a cache to accelerate with: on a solid-state disk, or in flash memory.</summary>
+        public bool CanAccelerate
+        {
+            get { return CanSupportNVCaching || CanSupportNvmCaching; }
+        }
+
         public bool CanChangeEmailSettings
         {
             get { return mCanChangeEmailSettings; }
@@ -226,8 +232,10 @@ namespace IAStorUIHelper
             Sync(Nvms, data.Nvms.Select(n => (Nvms.FirstOrDefault(u => u.Id == n.Id) ?? new UINvmTable(this)).Refresh(n)).ToList());
 
             CanCreateVolume = DataHelper.CanCreateVolume(data);
-            CanSupportNVCaching = data.Nvcaches.Count > 0;
+            // flash memory first, so that CanAccelerate is current when the solid-state disk's
+            // cache is told, on which the cache page leaves a hidden Accelerate entry
             CanSupportNvmCaching = data.Nvms.Count > 0;
+            CanSupportNVCaching = data.Nvcaches.Count > 0;
             CanChangeEmailSettings = data.EmailNotificationSupport;
             OnPropertyChanged("SysData");
         }

@@ -5,10 +5,10 @@ namespace IntelVisualDesign
 {
     public static class MainMenuHelpers
     {
-        /// <summary>The menu's entry of this name, or null.</summary>
-        public static BaseMenuItem GetMenuItemFromName(Menu menu, string name)
+        /// <summary>The menu's entry of this name, which is a page, or null.</summary>
+        public static BaseUIPage GetMenuItemFromName(Menu menu, string name)
         {
-            return menu == null ? null : menu.Items.OfType<BaseMenuItem>().FirstOrDefault(item => item.Name == name);
+            return menu == null ? null : menu.Items.OfType<BaseUIPage>().FirstOrDefault(page => page.KeyName == name);
         }
     }
 }

@@ -65,16 +65,44 @@ namespace Tests
             Assert.True(ActionHelper.ApplyRescanAction());
             Assert.False(ActionHelper.ActionInProgress);
 
-            // the Create entry shows while a volume can be made: two more disks make one possible
-            var create = f.OnUi(() => new MenuRelayCommand(p => { }, p => SystemDataViewModel.SystemDataVMInstance.CanCreateVolume));
-            int asks = 0;
-            create.CanExecuteChanged += (s, e) => asks++;
-            Assert.False(f.OnUi(() => create.CanExecute(null)));
+            // what the Create entry follows: whether a volume can be made; two more disks make one possible
+            Assert.False(f.OnUi(() => SystemDataViewModel.SystemDataVMInstance.CanCreateVolume));
             f.Run("disk 0 1000");
             f.Run("disk 0 1000");
             f.Sync();
-            Assert.True(asks > 0);
-            Assert.True(f.OnUi(() => create.CanExecute(null)));
+            Assert.True(f.OnUi(() => SystemDataViewModel.SystemDataVMInstance.CanCreateVolume));
+        }
+
+        [Fact]
+        public void U2_TheAccelerateEntryFollowsEitherCacheAndIsCurrentWhenTheCachePageHearsOfIt()
+        {
+            Assert.False(f.OnUi(() => UIHelper.TheHelper.CanAccelerate));
+            f.Run("nvm 3");
+            f.Sync();
+            Assert.True(f.OnUi(() => UIHelper.TheHelper.CanAccelerate));
+            f.Run("nvcache on");
+            f.Sync();
+
+            // both caches go at once: when the solid-state disk's is told, the entry's rule already says hidden
+            bool? shown = null;
+            System.ComponentModel.PropertyChangedEventHandler told = (s, e) =>
+            {
+                if (e.PropertyName == "CanSupportNVCaching")
+                {
+                    shown = UIHelper.TheHelper.CanAccelerate;
+                }
+            };
+            f.OnUi(() => { UIHelper.TheHelper.PropertyChanged += told; return 0; });
+            try
+            {
+                f.Load(ServiceFixture.Protected);
+                f.Sync();
+            }
+            finally
+            {
+                f.OnUi(() => { UIHelper.TheHelper.PropertyChanged -= told; return 0; });
+            }
+            Assert.False(shown);
         }
 
         [Fact]

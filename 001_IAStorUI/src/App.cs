@@ -50,7 +50,8 @@ namespace IAStorUI
                 var error = new ServiceError();
                 MainWindow = error;
                 loading.Close();
-                error.Show();
+                // a dialog, since its Close button sets DialogResult
+                error.ShowDialog();
             }
         }
     }

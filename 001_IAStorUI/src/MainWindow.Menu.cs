@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Navigation;
 using IAStorUI.Pages.Common;
 using IntelVisualDesign;
 
@@ -13,6 +14,17 @@ namespace IAStorUI
         public static void LaunchHelp(string topic)
         {
             HelpMediator.Launch(topic);
+        }
+
+        /// <summary>
+        /// The menu chooses the page, so the frame keeps no history to go back or forward through
+        /// around SelectPage and its leave check.
+        /// </summary>
+        private void PageContentFrame_Navigated(object sender, NavigationEventArgs e)
+        {
+            while (PageContentFrame.RemoveBackEntry() != null)
+            {
+            }
         }
 
         /// <summary>A page's menu entry chooses the page.</summary>

@@ -201,6 +201,10 @@ namespace IAStorUI
                 var accelerateVm = new AcceleratePageViewModel();
                 accelerateVm.PropertyChanged += PageViewModel_PropertyChanged;
                 clientAccelerate.DataContext = accelerateVm;
+                // The entry shows while the system offers a cache. This subscription comes before
+                // the cache page's, which moves to Status when it finds the entry hidden.
+                clientAccelerate.MenuVisible = Helper.CanAccelerate;
+                Helper.PropertyChanged += (sender, e) => clientAccelerate.MenuVisible = Helper.CanAccelerate;
                 AddPage(clientAccelerate);
             }
 
@@ -216,6 +220,14 @@ namespace IAStorUI
 
         private void AddPage(BasePage page)
         {
+            MenuRelayCommand command = page.MenuClickCmd;
+            if (command != null)
+            {
+                // Asking the command whether it can run sets the entry's visibility (Create), so
+                // it is asked now and again each time the storage system changes.
+                command.CanExecuteChanged += (sender, e) => command.CanExecute(null);
+                command.CanExecute(null);
+            }
             Pages.Add(page);
         }
 
@@ -423,8 +435,12 @@ namespace IAStorUI
                             else if (selectedPage.MenuClickCmd != null)
                             {
                                 // A page with a menu command (Create opens its wizard) is not
-                                // shown either: the current page stays.
-                                selectedPage.MenuClickCmd.Execute(null);
+                                // shown either: the current page stays. The command runs only
+                                // while it can.
+                                if (selectedPage.MenuClickCmd.CanExecute(null))
+                                {
+                                    selectedPage.MenuClickCmd.Execute(null);
+                                }
                             }
                             else
                             {

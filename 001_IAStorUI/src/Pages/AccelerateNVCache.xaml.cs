@@ -106,7 +106,7 @@ namespace IAStorUI.Pages
                 {
                     // disable the Accelerate Menu
                     MainWindow mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
-                    BaseMenuItem accelerateMenuItem = MainMenuHelpers.GetMenuItemFromName(mainWindow.MainMenu, MenuVisibilityType.Accelerate.ToString());
+                    BaseUIPage accelerateMenuItem = MainMenuHelpers.GetMenuItemFromName(mainWindow.MainMenu, MenuVisibilityType.Accelerate.ToString());
                     MenuItem menuItem = mainWindow.MainMenu.ItemContainerGenerator.ContainerFromItem(accelerateMenuItem) as MenuItem;
 
                     // Navigates to Status only when the Accelerate menu entry is now hidden and
