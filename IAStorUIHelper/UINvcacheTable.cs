@@ -57,6 +57,15 @@ namespace IAStorUIHelper
         }
 
         /// <summary>
+        /// A cache can be set up: there is none on a disk yet, and a solid-state disk is free for
+        /// it. The cache is then available, and acceleration can be enabled.
+        /// </summary>
+        public bool CanEnableCache
+        {
+            get { return CacheDisk == null && AvailableCachingDevices.Any(); }
+        }
+
+        /// <summary>
         /// The volumes, and the hard disks in no array, that the cache can accelerate, system ones
         /// first; the volumes on the cache disk are left out.
         /// </summary>
@@ -95,6 +104,7 @@ namespace IAStorUIHelper
             OnPropertyChanged("Nvcache");
             OnPropertyChanged("CacheDataVolume");
             OnPropertyChanged("CacheDisk");
+            OnPropertyChanged("CanEnableCache");
             OnPropertyChanged("AcceleratedDevice");
             OnPropertyChanged("CanClickDisableCache");
             return this;

@@ -59,7 +59,9 @@ namespace Tests
         {
             Assert.True(f.OnUi(() => UIHelper.TheHelper.CanSupportNVCaching));
             Assert.Equal(new[] { 3 }, Read(c => c.AvailableCachingDevices.Select(d => d.Id).ToArray()));
+            Assert.True(Read(c => c.CanEnableCache));
             Assert.True(Create(3, 19046));
+            Assert.False(Read(c => c.CanEnableCache));
             Assert.Equal(new[] { 0, 4 }, Read(c => c.AccelerationItems.Select(i => i.Id).ToArray()));
             Assert.True(Accelerate(Read(c => c.AccelerationItems[1].Id), NVCacheMode.Enhanced));
 
@@ -92,6 +94,8 @@ namespace Tests
             Assert.Null(Read(c => c.AcceleratedDevice));
             Assert.False(f.OnUi(() => UIHelper.TheHelper.GetVolume(4).Volume.IsAccelerated));
             Assert.False(Read(c => c.DisassociateAction()));
+            // the cache volume stays, so acceleration is enabled by associating, not by a new cache
+            Assert.False(Read(c => c.CanEnableCache));
 
             Assert.True(Accelerate(0, NVCacheMode.Enhanced));
             Assert.True(f.OnUi(() => UIHelper.TheHelper.GetDisk(0).Disk.IsAccelerated));
@@ -109,6 +113,7 @@ namespace Tests
             Assert.NotNull(Read(c => c.CacheDataVolume));
             Assert.Equal(3, Read(c => c.CacheDisk.Id));
             Assert.False(Read(c => c.DisableAccelerationAction()));
+            Assert.False(Read(c => c.CanEnableCache));
         }
 
         [Theory]
@@ -124,6 +129,7 @@ namespace Tests
             Assert.Null(Read(c => c.CacheDataVolume));
             Assert.Equal(new[] { "Data" }, f.OnUi(() => UIHelper.TheHelper.Arrays.SelectMany(a => a.ArrayVolumes).Select(v => v.ToString()).ToArray()));
             Assert.Equal(new[] { 3 }, Read(c => c.AvailableCachingDevices.Select(d => d.Id).ToArray()));
+            Assert.True(Read(c => c.CanEnableCache));
             Assert.False(Read(c => c.ResetCacheDiskToAvailableAction()));
         }
 

@@ -90,6 +90,12 @@ namespace IAStorUI.Pages
 
         private void Helper_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // the accelerated arrays and disks follow each change of the storage system
+            if (e.PropertyName == "SysData")
+            {
+                this.SetUpAccelerationGraphic();
+            }
+
             if (e.PropertyName == "CanSupportNVCaching")
             {
                 if (Helper.CanSupportNVCaching)

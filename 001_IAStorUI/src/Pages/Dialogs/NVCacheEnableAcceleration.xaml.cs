@@ -389,14 +389,15 @@ namespace IAStorUI.Pages.Dialogs
             if (CreateCacheVolSucceeded)
             {
                 IAStorUtil.NVCacheMode accelerationMode;
-                // IsChecked is a nullable bool. .Value assumes it holds a value.
-                if (EnableSafeModeRadioButton.IsChecked.Value)
+                // IsChecked is a nullable bool. .Value assumes it holds a value. A disabled
+                // Maximized button (a recovery volume) counts as not chosen.
+                if (EnablePerformanceModeRadioButton.IsEnabled && EnablePerformanceModeRadioButton.IsChecked.Value)
                 {
-                    accelerationMode = IAStorUtil.NVCacheMode.Enhanced;
+                    accelerationMode = IAStorUtil.NVCacheMode.Maximized;
                 }
                 else
                 {
-                    accelerationMode = IAStorUtil.NVCacheMode.Maximized;
+                    accelerationMode = IAStorUtil.NVCacheMode.Enhanced;
                 }
 
                 // Passes the item in the ComboBox itself, not mSelectedItemForAcceleration.
