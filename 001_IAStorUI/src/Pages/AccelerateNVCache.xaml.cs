@@ -90,7 +90,8 @@ namespace IAStorUI.Pages
 
         private void Helper_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // the accelerated arrays and disks follow each change of the storage system
+            // the accelerated arrays and disks follow each change of the storage system; SysData
+            // is told after every other change of an update, CanSupportNVCaching's too
             if (e.PropertyName == "SysData")
             {
                 this.SetUpAccelerationGraphic();
@@ -105,7 +106,6 @@ namespace IAStorUI.Pages
                         // The nvcache field keeps the entry from construction; only DataContext is
                         // refreshed here.
                         this.DataContext = Helper.Nvcs[0];
-                        this.SetUpAccelerationGraphic();
                     }
                 }
                 else
