@@ -354,6 +354,7 @@ namespace IAStorUI
             if (!this.DataModel.IsCurrentVolumeValid)
             {
                 this.CloseDialog();
+                return;
             }
 
             // Close dialog when operation is not allowed

@@ -344,13 +344,6 @@ namespace IAStorUI
                 return;
             }
 
-            // Pressing Enter with no drive selected ends the dialog with the negative result.
-            if (!DrivesAvailableToBeAdded.Any(drive => drive.IsDriveSelected))
-            {
-                SetResult(CreateNegativeResult());
-                return;
-            }
-
             CleanUpHandlers();
             SetPositiveResult();
         }
@@ -421,6 +414,7 @@ namespace IAStorUI
             if (!DataModel.IsCurrentVolumeValid)
             {
                 CloseDialog();
+                return;
             }
 
             if (!DataModel.CurrentVolume.IsNormal())

@@ -94,7 +94,7 @@ namespace IAStorUI
             switch (e.PropertyName)
             {
                 case "CanCreateVolume":
-                case "CanAccelerate":
+                case "CanSupportNVCaching":
                     // Visibility is computed on each read, so raising the notification is enough
                     // to make bindings fetch the new value.
                     OnPropertyChanged("MenuVisible");

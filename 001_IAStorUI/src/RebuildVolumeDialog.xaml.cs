@@ -62,7 +62,7 @@ namespace IAStorUI
                 }));
 
             // This also fires on subscribe, so a volume that is already invalid or not
-            // INITIALIZING closes the dialog as soon as it is constructed.
+            // DEGRADED closes the dialog as soon as it is constructed.
             this.CleanUp.Add(this
                 .WhenAnyValue(property => property.DataModel.IsCurrentVolumeValid,
                               property => property.DataModel.CurrentVolume.Model.State)
@@ -262,16 +262,16 @@ namespace IAStorUI
         {
             // if anything changes about the selected drives (including the hotkey source), close the dialog since action is invalid
             // this includes any change where the ctlr, volume, or drive become stale or disconnectected
-            // and when the volume state changes to anything else than "Initializing" since the action becomes invalid
+            // and when the volume state changes to anything else than "Degraded" since the action becomes invalid
 
             if (!this.DataModel.IsCurrentVolumeValid)
             {
                 this.CloseDialog();
+                return;
             }
 
-            // This check runs even after CloseDialog above; any state other than INITIALIZING
-            // closes with an error.
-            if (this.DataModel.CurrentVolume.Model.State != ssi_volume_state.INITIALIZING)
+            // Any state other than DEGRADED closes with an error.
+            if (this.DataModel.CurrentVolume.Model.State != ssi_volume_state.DEGRADED)
             {
                 this.CloseDialogWithError();
             }

@@ -153,10 +153,10 @@ namespace IAStorUI
             if (!this.DataModel.IsCurrentVolumeValid)
             {
                 this.CloseDialog();
+                return;
             }
 
-            // Any state other than Normal closes with an error. This check also runs after
-            // CloseDialog above.
+            // Any state other than Normal closes with an error.
             if (!this.DataModel.CurrentVolume.IsNormal())
             {
                 this.CloseDialogWithError();

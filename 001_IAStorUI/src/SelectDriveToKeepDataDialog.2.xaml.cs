@@ -152,13 +152,18 @@ namespace IAStorUI
                 return;
             }
 
-            // With no listed drive marked by IsDriveSelected, Enter closes the dialog with a null
-            // result.
+            // With no keep-data box ticked, Enter closes the dialog with a null result.
             if (!DrivesAvailableToKeepData.Any(
                     drive =>
-                        drive.IsDriveSelected))
+                        drive.IsDriveToKeepDataSelected))
             {
                 SetResult(null);
+                return;
+            }
+
+            // Enter is ignored while OK is disabled, as it is with two boxes ticked.
+            if (!EnableOkButton)
+            {
                 return;
             }
 

@@ -140,14 +140,15 @@ namespace IAStorUI
             => SetResult(Tuple.Create(true, AutomaticallyRepairErrors));
 
         /// <summary>
-        /// Both checks always run. A volume that is no longer valid closes the dialog, and one that
-        /// is not normal closes it with an error.
+        /// A volume that is no longer valid closes the dialog, and one that is not normal closes it
+        /// with an error.
         /// </summary>
         private void UpdateActionAvailability()
         {
             if (!DataModel.IsCurrentVolumeValid)
             {
                 CloseDialog();
+                return;
             }
 
             if (!DataModel.CurrentVolume.IsNormal())

@@ -26,11 +26,13 @@ namespace IAStorUI.Pages
         {
             this.InitializeComponent();
 
-            // The handler is attached to a fresh SubmenuItem that this page never stores or puts
-            // in the list, so it only fires if that instance raises PropertyChanged.
-            SubmenuItem submenuItem = new SubmenuItem();
+            // The handler is attached to each entry of the list, so a change in an entry's
+            // visibility fixes the selection and the submenu.
             SubMenu.SelectedIndex = -1;
-            submenuItem.PropertyChanged += this.SubMenu_PropertyChanged;
+            foreach (SubmenuItem submenuItem in SubMenu.Items)
+            {
+                submenuItem.PropertyChanged += this.SubMenu_PropertyChanged;
+            }
         }
 
         /// <summary>

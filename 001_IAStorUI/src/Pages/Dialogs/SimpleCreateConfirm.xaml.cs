@@ -29,8 +29,7 @@ namespace IAStorUI.Pages.Dialogs
       }
 
       /// <summary>
-      /// Returns true once one dictionary is merged. A load failure is rethrown as a plain
-      /// Exception that carries only the original message.
+      /// Returns true once one dictionary is merged. A load failure is rethrown as it is.
       /// </summary>
       public bool LoadResources()
       {
@@ -67,9 +66,9 @@ namespace IAStorUI.Pages.Dialogs
                }
             }
          }
-         catch (Exception e)
+         catch (Exception)
          {
-            throw new Exception(e.Message);
+            throw;
          }
          return true;   //succeeded.
       }

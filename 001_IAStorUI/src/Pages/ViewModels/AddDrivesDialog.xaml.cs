@@ -152,6 +152,12 @@ namespace IAStorUI.Pages.ViewModels
                 return;
             }
 
+            // Enter is ignored while OK is disabled for the selected drives.
+            if (!EnableOkButton)
+            {
+                return;
+            }
+
             CleanUpHandlers();
             SetPositiveResult();
         }
@@ -194,6 +200,7 @@ namespace IAStorUI.Pages.ViewModels
             if (!DataModel.IsCurrentVolumeValid)
             {
                 CloseDialog();
+                return;
             }
 
             // The dialog closes with an error if any volume in the current array is busy or

@@ -82,8 +82,8 @@ namespace IAStorUI.Pages.ViewModels
                 InitializeComponent();
             }
 
-            // Journaling candidates are drives on the current controller that are already in
-            // journaling use, in normal status, not a system drive, and of a known type.
+            // Journaling candidates are drives on the current controller that are free, in normal
+            // status, not a system drive, and of a known type.
             // AutoRefresh re-runs the filter when Status or Usage changes, so drives join or leave
             // the list live. ObserveOn keeps the bound collection on the UI thread for the grid.
             CleanUp.Add(
@@ -92,7 +92,7 @@ namespace IAStorUI.Pages.ViewModels
                     .AutoRefresh(drive => drive.Model.Usage)
                     .Filter(
                         drive => drive.ControllerFriendlyName == DataModel.CurrentController?.ControllerFriendlyName
-                                 && drive.Model.Usage == ssi_drive_usage.SSI_DU_Journaling
+                                 && drive.Model.Usage == ssi_drive_usage.SSI_DU_Free
                                  && drive.Model.Status == ssi_drive_status.SSI_DS_Normal
                                  && !drive.Model.SystemDrive && drive.Model.Type != ssi_drive_type.SSI_DT_Unknown)
                     .ObserveOn(RxApp.MainThreadScheduler)
@@ -349,6 +349,7 @@ namespace IAStorUI.Pages.ViewModels
             if (!DataModel.IsCurrentVolumeValid)
             {
                 CloseDialog();
+                return;
             }
 
             // The dialog closes with an error if the volume already has the selected policy, is no

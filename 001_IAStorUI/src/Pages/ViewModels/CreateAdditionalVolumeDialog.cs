@@ -230,6 +230,7 @@ namespace IAStorUI.Pages.ViewModels
             if(!DataModel.IsCurrentArrayValid)
             {
                 CloseDialog();
+                return;
             }
 
             // The dialog closes with an error if the first free slot is no longer available or the

@@ -181,7 +181,9 @@ namespace IAStorUI.Pages.ViewModels
             }
             finally
             {
-                registration.Dispose();
+                // Released once the dialog completes, so a cancellation while it waits still
+                // completes it.
+                CompletionTask.ContinueWith(_ => registration.Dispose(), TaskScheduler.Default);
             }
         }
 

@@ -322,6 +322,7 @@ namespace IAStorUI.Pages.ViewModels {
             // here.
             if (!DataModel.IsCurrentVolumeValid) {
                 CloseDialog();
+                return;
             }
 
             if (DataModel.CurrentVolume.Model.State != ssi_volume_state.ssi_volume_state_degraded) {

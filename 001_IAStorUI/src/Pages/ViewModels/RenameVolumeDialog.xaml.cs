@@ -204,6 +204,7 @@ namespace IAStorUI.Pages.ViewModels {
             // and any other non-healthy state closes it with an error.
             if (!DataModel.IsCurrentVolumeValid) {
                 CloseDialog();
+                return;
             }
 
             if (DataModel.CurrentVolume.Model.State != ssi_volume_state.ssi_volume_state_healthy) {

@@ -193,15 +193,16 @@ namespace IAStorUI.Pages.ViewModels {
         /// The <see cref="KeyEventArgs" /> instance containing the event data.
         /// </param>
         protected override void AffirmativeKeyHandler(object sender, KeyEventArgs e) {
-            // Keys other than Enter are ignored. Enter with no listed drive selected returns null,
+            // Keys other than Enter are ignored. Enter with no keep-data box ticked returns null,
             // which differs from the negative result, the drive already stored in
-            // CreateVolume.KeepDataDrive.
+            // CreateVolume.KeepDataDrive. Enter is ignored while OK is disabled.
             if (e.Key != Key.Enter) _ = 0; //do nothing if the key is not Enter
-            else if (!DrivesAvailableToKeepData.Any(drive => drive.IsDriveSelected))
+            else if (!DrivesAvailableToKeepData.Any(drive => drive.IsDriveToKeepDataSelected))
             {
                 // No drive is selected, thus just exit the dialog.
                 SetResult(null);
-            } else {
+            } else if (!EnableOkButton) _ = 0; //do nothing while more than one box is ticked
+            else {
                 CleanUpHandlers();
                 SetPositiveResult();
             }

@@ -73,14 +73,15 @@ namespace IAStorUI.Pages.ViewModels
         }
 
         /// <summary>
-        /// Both checks run in turn. An invalid volume closes the dialog, and any state other than
-        /// normal closes it with an error.
+        /// An invalid volume closes the dialog, and any state other than normal closes it with an
+        /// error.
         /// </summary>
         private void UpdateActionAvailability()
         {
             if (!DataModel.IsCurrentVolumeValid)
             {
                 CloseDialog();
+                return;
             }
 
             if (DataModel.CurrentVolume.Model.State != ssi_volume_state.normal)

@@ -295,8 +295,10 @@ namespace IAStorUI.Templates.Server
                             if (t.IsExpanded)
                             {
                                 // An expanded item's related children are graphed themselves, so
-                                // the item is not marked.
+                                // the item is not marked; they are still told upward, so a
+                                // collapsed ancestor is marked.
                                 viewModelItem.IsRelated = false;
+                                returnVal |= drawArrow;
                             }
                             else
                             {

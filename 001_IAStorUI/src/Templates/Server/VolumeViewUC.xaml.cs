@@ -198,8 +198,9 @@ namespace IAStorUI.Templates.Server
             mArrays = value as ObservableCollection<ArrayViewModel>;		
             HookupEvents();
 
-            // A new handler is added on every conversion and never removed, so each rebind adds
-            // one more size-change rebuild.
+            // Removing before adding keeps exactly one size-change rebuild however often the
+            // binding converts.
+            VolumeViewUC.GetListView.SizeChanged -= new System.Windows.SizeChangedEventHandler(GetListView_SizeChanged);
             VolumeViewUC.GetListView.SizeChanged += new System.Windows.SizeChangedEventHandler(GetListView_SizeChanged);
             return value;
         }

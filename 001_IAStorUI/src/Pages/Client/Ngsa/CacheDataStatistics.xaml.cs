@@ -69,14 +69,12 @@ namespace IAStorUI.Pages.Client.Ngsa {
                 if (self?.CacheData == null) {
                     return;
                 }
-                // A zero total (all sizes zero) makes each width NaN, and casting NaN to int
-                // yields an undefined value rather than throwing, so the catch does not guard this
-                // case.
+                // A zero total (all sizes zero) gives every segment no width.
                 var sum = self.CacheData.Sum(x => x.Size);
                 foreach (var item in self.CacheData) {
                     // Widths are truncated, so their total can fall a few pixels short of
                     // BarWidth; e.g. BarWidth 100 with sizes 1, 1, 1 gives 33 each, 99 in all.
-                    item.BarWidth = (int)(self.BarWidth * item.Size / sum);
+                    item.BarWidth = sum > 0 ? (int)(self.BarWidth * item.Size / sum) : 0;
                 }
             } catch {
                 //ignore

@@ -44,11 +44,10 @@ namespace IAStorUI.Pages.Dialogs.CreateWizardTool
 
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Rethrows with only the message; the original exception type and stack trace are
-                // not kept.
-                throw new Exception(ex.Message);
+                // Rethrown as it is, with its type, inner exception and stack trace.
+                throw;
             }
             return true;
         }

@@ -283,15 +283,8 @@ namespace QuadaNix.Pages.ViewModels
 
         protected override void AffirmativeKeyHandler(object sender, KeyEventArgs e)
         {
-            if (e.Key != Key.Return)
-                return; // only respond to the enter key
-
-            // Enter with no drive selected returns the negative result, even if a level is chosen.
-            if (!DrivesAvailableToBeAdded.Any(drive => drive.IsDriveSelected))
-            {
-                SetResult(CreateNegativeResult());
-                return;
-            }
+            if (e.Key != Key.Return || !EnableOkButton)
+                return; // only respond to the enter key, and only while OK is enabled
 
             CleanUpHandlers();
 
@@ -325,9 +318,9 @@ namespace QuadaNix.Pages.ViewModels
 
         private void SetPositiveResult()
         {
-            // Select is deferred, so the ids come from DataModel.SelectedDrives when the result is
-            // enumerated, not here.
-            var drives = DataModel.SelectedDrivesCount <= 0 ? Enumerable.Empty<Guid>() : DataModel.SelectedDrives.Select(drive => drive.Model.Id);
+            // ToArray takes the ids now, since DrivesDataGrid_OnUnloaded unselects all drives
+            // before the caller reads the result.
+            var drives = DataModel.SelectedDrivesCount <= 0 ? Enumerable.Empty<Guid>() : DataModel.SelectedDrives.Select(drive => drive.Model.Id).ToArray();
 
             SetResult(Tuple.Create(selectedRaidLevel?.RaidLevel, drives,
                 SelectedStripSize?.StripSize, VolumeName));
@@ -335,9 +328,10 @@ namespace QuadaNix.Pages.ViewModels
 
         private void UpdateActionAvailability()
         {
-            // Both checks run even after the first closes the dialog.
+            // A volume that is no longer valid closes the dialog, and nothing more is checked.
             if (!DataModel.IsCurrentVolumeValid) {
                 CloseDialog();
+                return;
             }
 
             if (DataModel.CurrentVolume.Model.State != ssi_volume_state.Normal) {
