@@ -158,7 +158,7 @@ namespace IAStorIcon
             mIcon.ContextMenuStrip = mMenu;
 
             // Insertion order sets the on-screen order: title, separator, then info, warning,
-            // error, console.
+            // error, console, and in debug builds the close item.
             mMenu.Items.Add(mMenuTitle);
             mMenu.Items.Add(mMenuSeparator);
             
@@ -166,6 +166,7 @@ namespace IAStorIcon
             mMenu.Items.Add(mMenuShowWarning);
             mMenu.Items.Add(mMenuShowError);
             mMenu.Items.Add(mOpenUIConsole);
+            addCloseTrayIcon();
 
             // set the flow direction of the menu
             string flow = IntelVisualDesign.L10N.IntelVisualDesign.FlowDirection;
@@ -306,6 +307,8 @@ namespace IAStorIcon
             { }
             catch (System.ComponentModel.Win32Exception) // unable to start the file, e.g., not in window station, missing file.
             { }
+            // Only the handle is released; the console keeps running.
+            uiProcess.Dispose();
         }
         #endregion
 
@@ -480,7 +483,7 @@ namespace IAStorIcon
             // Hiding the icon first keeps it from lingering in the tray after exit.
             mIcon.Visible = false;  // hide the tray icon and stop polling
             // unsubscribe to events
-            ServiceConnection.EventSink.StorageDataChanged -= this.mTranslator.TranslateEvent;
+            ServiceConnection.EventSink.StorageDataChanged -= this.EventSink_StorageDataChanged;
             mTranslator.DiskHandler -= this.createDiskBalloon;
             mTranslator.VolumeHandler -= this.createVolumeBalloon;
             mTranslator.NvmHandler -= this.createNvmBalloon;
