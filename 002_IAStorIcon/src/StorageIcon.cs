@@ -75,7 +75,7 @@ namespace IAStorIcon
 
         #region Functions
 
-        #region titleBarLets
+        #region icon state
         /// <summary>
         /// Handle updates from the Storage Notification event handler.
         /// </summary>
