@@ -49,9 +49,7 @@ namespace IAStorIcon
             info.Title = L10N.IAStorIcon.I_1_0_1;
 
             // Specific Text per event.
-            DiskEventType type = e.EventType;
-
-            switch(type)
+            switch (e.EventType)
             {
                 case DiskEventType.DiskDetached:
                     info.Description = string.Format(
@@ -134,9 +132,7 @@ namespace IAStorIcon
             info.Title = L10N.IAStorIcon.I_1_0_1;
 
             // Specific Text per event.
-            VolumeEventType type = e.EventType;
-
-            switch (type)
+            switch (e.EventType)
             {
                 // This is the only volume event whose text does not include the volume name.
                 case VolumeEventType.VolumeAborted:

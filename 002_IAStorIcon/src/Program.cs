@@ -28,10 +28,9 @@ namespace IAStorIcon
             //
             // Register a last chance handler for any unhandled exceptions.
             //
-            AppDomain domain = AppDomain.CurrentDomain;
             // The handler is empty, so unhandled exceptions are observed but still end the
             // process.
-            domain.UnhandledException += new UnhandledExceptionEventHandler(domain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(domain_UnhandledException);
             
             // This runs forever, so we need to take cognizance of this and
             // provide all termination code in the application exit event

@@ -518,10 +518,9 @@ namespace IAStorIcon
                 {
                     if (mMenu.InvokeRequired)
                     {
-                        menuSettingCallback updateCallback = new menuSettingCallback(updatePreferences);
                         // The update runs on the UI thread because it changes menu items and icon
                         // visibility.
-                        mMenu.Invoke(updateCallback);
+                        mMenu.Invoke(new menuSettingCallback(updatePreferences));
                     }
                     else
                     {
