@@ -41,8 +41,7 @@ namespace IAStorUI.Actions
                     {
                         // The action targets the array by id, so write caching changes for every
                         // disk in that array.
-                        IAStorUtil.StorageAction.ArrayEnableWriteCache m = new ArrayEnableWriteCache(array.Array.Id);
-                        IAStorUtil.StorageAction.BaseAction action = m;
+                        IAStorUtil.StorageAction.BaseAction action = new ArrayEnableWriteCache(array.Array.Id);
                         // ApplyAction takes the base type by ref, which is why the action is first
                         // assigned to a BaseAction variable.
                         if (!UIHelper.TheHelper.ApplyAction(ref action))
@@ -83,10 +82,8 @@ namespace IAStorUI.Actions
                     if (popUp.Result == Pages.Dialogs.SimplePopupResult.Yes)
                     {
                         // Disables write caching across the whole array, identified by its id.
-                        IAStorUtil.StorageAction.ArrayDisableWriteCache m = new ArrayDisableWriteCache(array.Array.Id);
-                        IAStorUtil.StorageAction.BaseAction action = m;
-                        UIHelper helper = UIHelper.TheHelper;
-                        if (!helper.ApplyAction(ref action))
+                        IAStorUtil.StorageAction.BaseAction action = new ArrayDisableWriteCache(array.Array.Id);
+                        if (!UIHelper.TheHelper.ApplyAction(ref action))
                         {
                             FailedAction.FailedActionMessage(null);
                         }

@@ -42,8 +42,7 @@ namespace IAStorUI.Actions
                 if (disk != null)
                 {
                     // Resets the SMART event state of the selected disk, identified by its id.
-                    IAStorUtil.StorageAction.DiskResetSmart m = new DiskResetSmart(disk.Disk.Id);
-                    IAStorUtil.StorageAction.BaseAction action = m;
+                    IAStorUtil.StorageAction.BaseAction action = new DiskResetSmart(disk.Disk.Id);
                     if (!UIHelper.TheHelper.ApplyAction(ref action))
                     {
                         FailedAction.FailedActionMessage(null);
@@ -65,8 +64,7 @@ namespace IAStorUI.Actions
                 if (disk != null)
                 {
                     // Marks the disk as normal again, identified by its id.
-                    IAStorUtil.StorageAction.DiskMarkAsNormal m = new DiskMarkAsNormal(disk.Disk.Id);
-                    IAStorUtil.StorageAction.BaseAction action = m;
+                    IAStorUtil.StorageAction.BaseAction action = new DiskMarkAsNormal(disk.Disk.Id);
                     if (!UIHelper.TheHelper.ApplyAction(ref action))
                     {
                         FailedAction.FailedActionMessage(null);
@@ -99,8 +97,7 @@ namespace IAStorUI.Actions
                     {
                         // Uses the same DiskReset action as ResetDiskToAvailable. The only
                         // difference is the confirmation above.
-                        IAStorUtil.StorageAction.DiskReset m = new DiskReset(disk.Disk.Id);
-                        IAStorUtil.StorageAction.BaseAction action = m;
+                        IAStorUtil.StorageAction.BaseAction action = new DiskReset(disk.Disk.Id);
                         if (!UIHelper.TheHelper.ApplyAction(ref action))
                         {
                             FailedAction.FailedActionMessage(null);
@@ -125,8 +122,7 @@ namespace IAStorUI.Actions
                 if (disk != null && disk.Port.Port != null)
                 {
                     // The action targets the port id, not the disk id.
-                    IAStorUtil.StorageAction.PortLocate m = new PortLocate(disk.Port.Port.Id);
-                    IAStorUtil.StorageAction.BaseAction action = m;
+                    IAStorUtil.StorageAction.BaseAction action = new PortLocate(disk.Port.Port.Id);
                     if (!UIHelper.TheHelper.ApplyAction(ref action))
                     {
                         FailedAction.FailedActionMessage(null);
@@ -159,8 +155,7 @@ namespace IAStorUI.Actions
                     if (popUp.Result == Pages.Dialogs.SimplePopupResult.Yes)
                     {
                         // Runs only when the user explicitly chose Yes.
-                        IAStorUtil.StorageAction.DiskMarkAsSpare m = new DiskMarkAsSpare(disk.Disk.Id);
-                        IAStorUtil.StorageAction.BaseAction action = m;
+                        IAStorUtil.StorageAction.BaseAction action = new DiskMarkAsSpare(disk.Disk.Id);
                         if (!UIHelper.TheHelper.ApplyAction(ref action))
                         {
                             FailedAction.FailedActionMessage(null);
@@ -184,8 +179,7 @@ namespace IAStorUI.Actions
                 if (disk != null)
                 {
                     // Same DiskReset action as ClearAndResetDisk, identified by the disk id.
-                    IAStorUtil.StorageAction.DiskReset m = new DiskReset(disk.Disk.Id);
-                    IAStorUtil.StorageAction.BaseAction action = m;
+                    IAStorUtil.StorageAction.BaseAction action = new DiskReset(disk.Disk.Id);
                     if (!UIHelper.TheHelper.ApplyAction(ref action))
                     {
                         FailedAction.FailedActionMessage(null);
@@ -242,8 +236,7 @@ namespace IAStorUI.Actions
                 {
                     // Toggles the mount partner of the recovery volume found above, identified by
                     // the volume id.
-                    IAStorUtil.StorageAction.VolumeIrrtToggleMountPartner m = new VolumeIrrtToggleMountPartner(theTable.Volume.Id);
-                    IAStorUtil.StorageAction.BaseAction action = m;
+                    IAStorUtil.StorageAction.BaseAction action = new VolumeIrrtToggleMountPartner(theTable.Volume.Id);
                     if (!UIHelper.TheHelper.ApplyAction(ref action))
                     {
                         FailedAction.FailedActionMessage(null);

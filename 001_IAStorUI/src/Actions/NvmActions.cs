@@ -79,11 +79,9 @@ namespace IAStorUI.Actions
  // ApplyAction takes the action by ref as BaseAction, so a typed local cannot be passed directly.
  BaseAction baseAction = action;
 
- UIHelper helper = UIHelper.TheHelper;
-
  // A false result only shows the generic failure message; the dialog has already closed and
  // nothing is retried.
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  }
@@ -129,9 +127,7 @@ namespace IAStorUI.Actions
 
  BaseAction baseAction = action;
 
- UIHelper helper = UIHelper.TheHelper;
-
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  }
@@ -183,9 +179,7 @@ namespace IAStorUI.Actions
 
  BaseAction baseAction = action;
 
- UIHelper helper = UIHelper.TheHelper;
-
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  }
@@ -238,13 +232,9 @@ namespace IAStorUI.Actions
 
  if (dlg.Result == SimplePopupResult.Yes)
  {
- NvmDisassociate action = new NvmDisassociate(uiNvmTable.Nvm.Id);
+ BaseAction baseAction = new NvmDisassociate(uiNvmTable.Nvm.Id);
 
- BaseAction baseAction = action;
-
- UIHelper helper = UIHelper.TheHelper;
-
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  // Returning here only skips the end of the method; nothing follows, so behavior matches the
@@ -268,13 +258,9 @@ namespace IAStorUI.Actions
 
  if (dlg.Result == SimplePopupResult.Yes)
  {
- DiskDisassociateNvm action = new DiskDisassociateNvm(uiNvmTable.Nvm.AssociatedDeviceId);
+ BaseAction baseAction = new DiskDisassociateNvm(uiNvmTable.Nvm.AssociatedDeviceId);
 
- BaseAction baseAction = action;
-
- UIHelper helper = UIHelper.TheHelper;
-
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  return;
@@ -296,13 +282,9 @@ namespace IAStorUI.Actions
 
  if (dlg.Result == SimplePopupResult.Yes)
  {
- VolumeDisassociateNvm action = new VolumeDisassociateNvm(uiNvmTable.Nvm.AssociatedDeviceId);
+ BaseAction baseAction = new VolumeDisassociateNvm(uiNvmTable.Nvm.AssociatedDeviceId);
 
- BaseAction baseAction = action;
-
- UIHelper helper = UIHelper.TheHelper;
-
- if (helper.ApplyAction(ref baseAction) == false)
+ if (UIHelper.TheHelper.ApplyAction(ref baseAction) == false)
  {
  FailedAction.FailedActionMessage();
  }
