@@ -90,13 +90,13 @@ namespace IAStorUI.Templates.Server
                     // Remove before add so each re-conversion does not stack handlers. Only disks
                     // present at conversion time get hooked; later disks wait for the next
                     // Convert.
-                    arrayDisk.PropertyChanged -= c_PropertyChanged;
-                    arrayDisk.PropertyChanged += c_PropertyChanged;
+                    arrayDisk.PropertyChanged -= disk_PropertyChanged;
+                    arrayDisk.PropertyChanged += disk_PropertyChanged;
                 }
                 foreach (DiskViewModel nonArrayDisk in c.NonArrayDisks)
                 {
-                    nonArrayDisk.PropertyChanged -= c_PropertyChanged;
-                    nonArrayDisk.PropertyChanged += c_PropertyChanged;
+                    nonArrayDisk.PropertyChanged -= disk_PropertyChanged;
+                    nonArrayDisk.PropertyChanged += disk_PropertyChanged;
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace IAStorUI.Templates.Server
         }
 
         //-----------------------------------------------------------------------
-        // Function Name: c_PropertyChanged
+        // Function Name: disk_PropertyChanged
         // Arguments:
         //
         //	sender : reference of the sending object
@@ -136,7 +136,7 @@ namespace IAStorUI.Templates.Server
         //
         // Notes: based upon the change
         //-----------------------------------------------------------------------
-        static void c_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        static void disk_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Every other property change is ignored.
             if (e.PropertyName == "AllRelatedItemsHaveBeenSet")
@@ -324,10 +324,10 @@ namespace IAStorUI.Templates.Server
                             {
                                 // Only items with no collapsed ancestor have a visible position.
                                 // Entries are added in depth-first tree order.
-                                TreeViewItemDescriptor i = new TreeViewItemDescriptor();
-                                i.Offset = cOffset;
-                                i.Item = t;
-                                DeviceViewUC.GetOffsets.Add(i);
+                                TreeViewItemDescriptor descriptor = new TreeViewItemDescriptor();
+                                descriptor.Offset = cOffset;
+                                descriptor.Item = t;
+                                DeviceViewUC.GetOffsets.Add(descriptor);
                             }
                         }
                     }

@@ -249,13 +249,13 @@ namespace IAStorUI.Templates.Server
                 {
                     // Assumption being made about our visual tree structure
                     // ListViewItem->WrapPanel->ItemsPresenter->ScrollContentPresenter
-                    ListViewItem basedItem = theListView.ItemContainerGenerator.ContainerFromIndex(0) as ListViewItem;
+                    ListViewItem firstItem = theListView.ItemContainerGenerator.ContainerFromIndex(0) as ListViewItem;
 
-                    if (null != basedItem)
+                    if (null != firstItem)
                     {
                         // Walks up the visual tree described above; if the layout changes, a cast
                         // yields null and the exception is caught and logged below.
-                        WrapPanel itemParent = VisualTreeHelper.GetParent(basedItem) as WrapPanel;
+                        WrapPanel itemParent = VisualTreeHelper.GetParent(firstItem) as WrapPanel;
                         MakeOffsets(itemParent);
 
                         ItemsPresenter presenter = VisualTreeHelper.GetParent(itemParent) as ItemsPresenter;
@@ -296,11 +296,10 @@ namespace IAStorUI.Templates.Server
                                 ListViewItemDescriptor descriptor = new ListViewItemDescriptor();
                                 // Get the position of the current ListViewItem  
                                 // with respect to its parent panel, which is a WrapPanel  
-                                var transform = lvItem.TransformToAncestor(wrap);
-                                var rect = transform.Transform(new Point(0, 0));
+                                var position = lvItem.TransformToAncestor(wrap).Transform(new Point(0, 0));
                                 // The row's top relative to the WrapPanel, in the same coordinates
                                 // as the ScrollContentPresenter's vertical offset.
-                                descriptor.Offset = (int)rect.Y;
+                                descriptor.Offset = (int)position.Y;
                                 descriptor.ActualHeightValue = (int)lvItem.ActualHeight;
                                 descriptor.Item = lvItem;
 
