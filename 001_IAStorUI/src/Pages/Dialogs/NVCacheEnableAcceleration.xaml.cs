@@ -184,7 +184,7 @@ namespace IAStorUI.Pages.Dialogs
                     {
                         // Free volume slots are the first controller's MaxVolumes minus the
                         // existing volume count. For example, 4 - 2 = 2.
-                        int numEmptyPartitions = (int)(Helper.SysData.Controllers[0].MaxVolumes) - (int)Helper.SysData.Volumes.Count;
+                        int numEmptyPartitions = Helper.SysData.Controllers[0].MaxVolumes - Helper.SysData.Volumes.Count;
 
                         //// A volume is selected so we need 1 free partition for data vol
                         UIVolumeTable itemTable = this.mSelectedItemForAcceleration as UIVolumeTable;
@@ -364,7 +364,7 @@ namespace IAStorUI.Pages.Dialogs
                 IAStorUtil.StorageAction.NVCacheAction createCacheVolAction = new NVCacheAction();
                 // Full mode needs a selected SSD. The constructor sets the first available one as
                 // the default.
-                createCacheVolAction.CacheDisk = (int)this.mSelectedSSDCache.Id;
+                createCacheVolAction.CacheDisk = this.mSelectedSSDCache.Id;
 
                 // Matches the label of DefaultCacheSizeRadioButton, so that button's Content must
                 // stay identical to this literal.

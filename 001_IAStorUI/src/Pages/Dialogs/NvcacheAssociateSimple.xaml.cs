@@ -62,8 +62,7 @@ namespace IAStorUI.Pages.Dialogs
         {
             // A new action with default settings. No cache disk or size is set here, so the choice
             // is left to CreateCacheVolume and the action's defaults.
-            IAStorUtil.StorageAction.NVCacheAction createVolAction = new NVCacheAction();
-            if (!UINvcacheTable.CreateCacheVolume(createVolAction))
+            if (!UINvcacheTable.CreateCacheVolume(new NVCacheAction()))
             {
                 // On failure, show the generic failure message. The dialog still closes below
                 // either way.

@@ -122,8 +122,7 @@ namespace IAStorUI.Pages.Dialogs
             // ApplyAction takes the action by ref, which needs a variable declared as BaseAction.
             StorageAction.BaseAction action = nvmStateChange;
 
-            IAStorUIHelper.UIHelper helper = IAStorUIHelper.UIHelper.TheHelper;
-            if (!helper.ApplyAction(ref action))
+            if (!IAStorUIHelper.UIHelper.TheHelper.ApplyAction(ref action))
             {
                 FailedAction.FailedActionMessage(null);
             }

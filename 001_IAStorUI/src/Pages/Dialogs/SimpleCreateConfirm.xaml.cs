@@ -39,12 +39,12 @@ namespace IAStorUI.Pages.Dialogs
             // template folder, relative to this page.
             if (App.IsServerPlatform == true)
             {
-               ResourceDictionary simpleCreateConfirm = new ResourceDictionary();
+               ResourceDictionary dictionary = new ResourceDictionary();
                Uri simpleCreateConfirmFileUrl = new Uri(@"../../Templates/Server/CreateViewResources.xaml", UriKind.Relative);
                if (simpleCreateConfirmFileUrl != null)
                {
-                  simpleCreateConfirm.Source = simpleCreateConfirmFileUrl;
-                  this.Resources.MergedDictionaries.Add(simpleCreateConfirm);
+                  dictionary.Source = simpleCreateConfirmFileUrl;
+                  this.Resources.MergedDictionaries.Add(dictionary);
                }
                else
                {
@@ -53,12 +53,12 @@ namespace IAStorUI.Pages.Dialogs
             }
             else
             {
-               ResourceDictionary simpleCreateConfirm = new ResourceDictionary();
+               ResourceDictionary dictionary = new ResourceDictionary();
                Uri simpleCreateConfirmFileUrl = new Uri(@"../../Templates/Client/CreateViewResources.xaml", UriKind.Relative);
                if (simpleCreateConfirmFileUrl != null)
                {
-                  simpleCreateConfirm.Source = simpleCreateConfirmFileUrl;
-                  this.Resources.MergedDictionaries.Add(simpleCreateConfirm);
+                  dictionary.Source = simpleCreateConfirmFileUrl;
+                  this.Resources.MergedDictionaries.Add(dictionary);
                }
                else
                {

@@ -64,34 +64,34 @@ namespace IAStorUI.Pages.Dialogs.CreateWizardTool
 
          // Setup navigation
 
-         SelectTypeUserControl.SelectTypeNextButton.Click += Navigate_SelectionChanged;
-         SelectTypeUserControl.SelectTypeCancelButton.Click += Navigate_SelectionChanged;
-         ConfigureUserControl.ConfigureBackButton.Click += Navigate_SelectionChanged;
-         ConfigureUserControl.ConfigureNextButton.Click += Navigate_SelectionChanged;
-         ConfigureUserControl.ConfigureCancelButton.Click += Navigate_SelectionChanged;
-         ConfirmUserControl.ConfirmBackButton.Click += Navigate_SelectionChanged;
+         SelectTypeUserControl.SelectTypeNextButton.Click += Navigate_Click;
+         SelectTypeUserControl.SelectTypeCancelButton.Click += Navigate_Click;
+         ConfigureUserControl.ConfigureBackButton.Click += Navigate_Click;
+         ConfigureUserControl.ConfigureNextButton.Click += Navigate_Click;
+         ConfigureUserControl.ConfigureCancelButton.Click += Navigate_Click;
+         ConfirmUserControl.ConfirmBackButton.Click += Navigate_Click;
          ConfirmUserControl.ConfirmCreateButton.Click += ConfirmCreateButton_Click;
-         ConfirmUserControl.ConfirmCancelButton.Click += Navigate_SelectionChanged;
+         ConfirmUserControl.ConfirmCancelButton.Click += Navigate_Click;
       }
 
       /// <summary>
       /// Routing goes by button Name, so renaming a button in the XAML stops its navigation. Next
       /// moves one tab forward, Back moves one tab back, and any Cancel closes the wizard.
       /// </summary>
-      private void Navigate_SelectionChanged(object sender, RoutedEventArgs e)
+      private void Navigate_Click(object sender, RoutedEventArgs e)
       {
-         Button rc = sender as Button;
-         if (rc != null && CreateWizardTabControl.SelectedIndex >= 0)
+         Button button = sender as Button;
+         if (button != null && CreateWizardTabControl.SelectedIndex >= 0)
          {
-            if (rc.Name.Equals("SelectTypeNextButton") || rc.Name.Equals("ConfigureNextButton"))
+            if (button.Name.Equals("SelectTypeNextButton") || button.Name.Equals("ConfigureNextButton"))
             {
                this.CreateWizardTabControl.SelectedIndex += 1;
             }
-            else if (rc.Name.Equals("ConfigureBackButton") || rc.Name.Equals("ConfirmBackButton"))
+            else if (button.Name.Equals("ConfigureBackButton") || button.Name.Equals("ConfirmBackButton"))
             {
                this.CreateWizardTabControl.SelectedIndex -= 1;
             }
-            else if (rc.Name.Equals("ConfigureCancelButton") || rc.Name.Equals("ConfirmCancelButton") || rc.Name.Equals("SelectTypeCancelButton"))
+            else if (button.Name.Equals("ConfigureCancelButton") || button.Name.Equals("ConfirmCancelButton") || button.Name.Equals("SelectTypeCancelButton"))
             {
                this.Close();
             }
@@ -195,9 +195,9 @@ namespace IAStorUI.Pages.Dialogs.CreateWizardTool
          {
             if (data.CreateVolumeData.ProposedArray is ProposedMatrixArrayViewModel)
             {
-               ((ArrayViewModel)data.CreateVolumeData.ProposedArray).ArrayModel.FreeSize += data.CreateVolumeData.ProposedVolume.Footprint;
+               data.CreateVolumeData.ProposedArray.ArrayModel.FreeSize += data.CreateVolumeData.ProposedVolume.Footprint;
             }
-            foreach (VolumeViewModel va in ((ArrayViewModel)(data.CreateVolumeData.ProposedArray)).ArrayVolumes)
+            foreach (VolumeViewModel va in data.CreateVolumeData.ProposedArray.ArrayVolumes)
             {
                va.CreatePageContext = false;
             }

@@ -14,12 +14,11 @@ namespace IAStorUI.Pages.Dialogs.CreateWizardTool
         {
             try
             {
-                bool serverPlatform = App.IsServerPlatform;
                 // Each call builds a fresh dictionary, so every step gets its own merged copy.
                 ResourceDictionary dic = new ResourceDictionary();
                 Uri url;
 
-                if (serverPlatform)
+                if (App.IsServerPlatform)
                 {
                     url = new Uri("/IAStorUI;component/Templates/Server/CreateViewResources.xaml", UriKind.Relative);
 
