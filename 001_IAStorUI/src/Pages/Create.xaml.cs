@@ -131,7 +131,7 @@ namespace IAStorUI.Pages
                     warningText = L10N.IAStorUI.U_1_0_402;
                 }
 
-                SimplePopup popup1 = new SimplePopup(
+                SimplePopup popup = new SimplePopup(
                     L10N.IAStorUI.U_1_0_400,
                     L10N.IAStorUI.U_1_0_401,
                     "CreateCompleteProcess",
@@ -140,11 +140,11 @@ namespace IAStorUI.Pages
                 // if there is no data, specify a warning that the OS may not find it
                 if (warningText != null)
                 {
-                    popup1.AddContentItem(SimplePopupIcon.Info, warningText);
+                    popup.AddContentItem(SimplePopupIcon.Info, warningText);
                 }
 
-                popup1.OkButton.IsDefault = true;
-                popup1.ShowDialog();
+                popup.OkButton.IsDefault = true;
+                popup.ShowDialog();
             }
             else
             {

@@ -100,19 +100,19 @@ namespace IAStorUI.Pages
             if (currentItem != null && SelectedItemContent != null)
             {
                 //Get the page source of the SelectedItemContent.
-                string currentItemPageSource = SelectedItemContent.Source.ToString();
+                string pageSource = SelectedItemContent.Source.ToString();
 
                 //Make sure that we don't do an infinite loop here.
                 this.waitForSubMenu = false;
 
                 //If the page sources are not the same.
-                if (!currentItemPageSource.Contains(currentItem.PageSource))
+                if (!pageSource.Contains(currentItem.PageSource))
                 {
                     //Check to see if any of the other menu items are the same as the page source.
                     foreach (SubmenuItem item in SubMenu.Items)
                     {
                         //If the item's page source and the SelectedItemContent's page source are the same.
-                        if (currentItemPageSource.Contains(item.PageSource))
+                        if (pageSource.Contains(item.PageSource))
                         {
                             //Change the SelectedItem of the SubMenu to the item.
                             SubMenu.SelectedItem = item;

@@ -73,10 +73,8 @@ namespace IAStorUI.Pages
             // changes trigger a reload.
             if(e.User.Equals(WindowsIdentity.GetCurrent().Name))
             {
-                naiSettingCallback callback = new naiSettingCallback(naiSettingChange);
-
                 // special dispatch method because we are on the service thread
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, callback);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new naiSettingCallback(naiSettingChange));
             }
         }
 
@@ -120,19 +118,19 @@ namespace IAStorUI.Pages
 
         private void HelpClickCmdExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            string url;
+            string topic;
 
             // this help topic differs for systems with and without email notification support
             if (UIHelper.TheHelper.SysData.EmailNotificationSupport == true)
             {
-                url = HelpLinkPreferencesCustomizeNotifications;
+                topic = HelpLinkPreferencesCustomizeNotifications;
             }
             else
             {
-                url = HelpLinkPreferencesSingleTopic;
+                topic = HelpLinkPreferencesSingleTopic;
             }
 
-            MainWindow.LaunchHelp(url);
+            MainWindow.LaunchHelp(topic);
         }
     }  // End PreferencesSystem Class
 

@@ -72,18 +72,18 @@ namespace IAStorUI.Pages
         /// </summary>
         private void StatusGraphicItem_Click(object sender, ExecutedRoutedEventArgs e)
         {
-            MainWindow t = Application.Current.MainWindow as MainWindow;
-            if (t != null && e != null)
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
+            if (mainWindow != null && e != null)
             {
                 // A parameter that is not a BaseUITable still switches to Manage, just without
                 // marking a current item.
-                BaseUITable x = e.Parameter as BaseUITable;
-                if (x != null)
+                BaseUITable table = e.Parameter as BaseUITable;
+                if (table != null)
                 {
                     // The item is marked current before the page change so Manage opens on it.
-                    x.IsCurrent = true;
+                    table.IsCurrent = true;
                 }
-                t.ChangePage("Manage");
+                mainWindow.ChangePage("Manage");
             }
         }
 
@@ -105,11 +105,11 @@ namespace IAStorUI.Pages
 
         private void CreateCustom_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow t = Application.Current.MainWindow as MainWindow;
+            MainWindow mainWindow = Application.Current.MainWindow as MainWindow;
             // The flag is set before ChangePage so it is already in place when the Create page is
             // switched to.
-            t.CreatePageOk = true;
-            t.ChangePage("Create");
+            mainWindow.CreatePageOk = true;
+            mainWindow.ChangePage("Create");
         }
 
         private void RebuildVolumeButton_Click(object sender, RoutedEventArgs e)
