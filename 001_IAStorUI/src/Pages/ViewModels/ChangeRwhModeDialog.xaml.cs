@@ -329,9 +329,7 @@ namespace IAStorUI.Pages.ViewModels
         private void SelectRaidWriteHoleMode(object sender, RoutedEventArgs e)
         {
             // Tag is bound to the item itself, so it holds the mode's view model.
-            RaidWriteHoleViewModel model =
-                (RaidWriteHoleViewModel)((System.Windows.Controls.RadioButton)e.Source).Tag;
-            SelectPolicy(model);
+            SelectPolicy((RaidWriteHoleViewModel)((System.Windows.Controls.RadioButton)e.Source).Tag);
         }
 
         private void SetPositiveResult()

@@ -176,11 +176,11 @@ namespace IAStorUI.Pages.ViewModels
             int numberOfDrivesInArray = DataModel.DrivesUnderCurrentController.
                 Count(d => d.Model.ArrayId.Equals(DataModel.CurrentArray.Model.Id));
 
-            var availableRaidLevels = DataModel.CurrentController.SupportedRaidLevels.ToList();
-            var availabe = new List<RaidLevelViewModel>();
+            var supportedRaidLevels = DataModel.CurrentController.SupportedRaidLevels.ToList();
+            var availableRaidLevels = new List<RaidLevelViewModel>();
             // A level is kept only if the array's drive count lies within its min/max. For
             // example, a 2-drive array drops a level needing at least 3 drives.
-            foreach(RaidLevelViewModel avLevel in availableRaidLevels.Where(raidLevel =>
+            foreach(RaidLevelViewModel avLevel in supportedRaidLevels.Where(raidLevel =>
                 numberOfDrivesInArray >= raidLevel.RaidLevelDescriptor.MinDrivesCount &&
                 numberOfDrivesInArray <= raidLevel.RaidLevelDescriptor.MaxDrivesCount))
             {
@@ -197,17 +197,17 @@ namespace IAStorUI.Pages.ViewModels
                 
                 // Clears any earlier selection so only the first offered level starts checked.
                 avLevel.IsSelected = false;
-                availabe.Add(avLevel);
+                availableRaidLevels.Add(avLevel);
             }
             // With no level left, the list is empty and no strip sizes are set.
-            if(availabe.Count > 0)
+            if(availableRaidLevels.Count > 0)
             {
-                var first = availabe.First();
+                var first = availableRaidLevels.First();
                 selectedRaidLevel = first.RaidLevel;
                 first.IsSelected = true;
                 UpdateStripSizes(first);
             }
-            AvailableRaidLevels = availabe;
+            AvailableRaidLevels = availableRaidLevels;
             
             VolumeName = DataModel.GetNextName();
         }

@@ -56,9 +56,9 @@ namespace IAStorUI.Pages.ViewModels
 
                         await WaitForButtonPressAsync()
                             .ContinueWith(
-                                _ =>
+                                task =>
                             {
-                                dialogResult = _.Result;
+                                dialogResult = task.Result;
                                 // Hiding runs only after the button-press task has finished, so
                                 // the result is always set before the dialog disappears.
                                 OwningWindow.Dispatcher.Invoke(() => DialogManager.HideMetroDialogAsync(OwningWindow, this));
