@@ -29,7 +29,7 @@ namespace IntelVisualDesign
         protected bool ServerPlatform { get; private set; }
 
         /// <summary>Stops following the system's high contrast setting; called when the window closes.</summary>
-        public void RemoveHighContractCheck()
+        public void RemoveHighContrastCheck()
         {
             SystemParameters.StaticPropertyChanged -= highContrastChanged;
         }

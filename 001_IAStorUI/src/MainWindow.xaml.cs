@@ -288,7 +288,7 @@ namespace IAStorUI
         /// <param name="e">arguments.</param>
         private void Window_Closed(object sender, EventArgs e)
         {
-            RemoveHighContractCheck();
+            RemoveHighContrastCheck();
         }
 
         protected override void OnClosing(CancelEventArgs e)
