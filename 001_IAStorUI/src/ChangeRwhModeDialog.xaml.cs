@@ -338,8 +338,7 @@ namespace IAStorUI
         {
             // Tag carries the bound RaidWriteHoleViewModel, so the mode is read without casting
             // Content.
-            var selectedMode = (RaidWriteHoleViewModel)((RadioButton)e.Source).Tag;
-            this.SelectPolicy(selectedMode);
+            this.SelectPolicy((RaidWriteHoleViewModel)((RadioButton)e.Source).Tag);
         }
 
         private void SetPositiveResult()

@@ -40,8 +40,8 @@ public partial class CreateVolume : IPageViewFor<CreateVolumeViewModel>, IPageVi
         {
             // Drive checkboxes are shown unchecked only while this page is active. Deactivate
             // hides them again.
-            foreach (var drives in Model.SystemData.AvailableDrives)
-                drives.CurrentCheckBox = CheckBoxType.Unchecked;
+            foreach (var drive in Model.SystemData.AvailableDrives)
+                drive.CurrentCheckBox = CheckBoxType.Unchecked;
 
             Model.SystemData.HelperViewModel.CleanAllSelectedItems();
             UnselectAllRaidLevels();

@@ -65,7 +65,7 @@ public partial class Drives : IPageViewModel
             // in a 6-column grid, it gets index 4. If the last position is already visible, the
             // index stays.
             var highestIndex = DrivesDataGrid.Columns.Where(column => column.Visibility == Visibility.Visible)
-                .Max(index => index.DisplayIndex);
+                .Max(column => column.DisplayIndex);
 
             if (highestIndex < DrivesDataGrid.Columns.Count - 1)
                 DrivesDataGrid.Columns.First(column => column.Header.Equals(menuItem.Header))

@@ -68,11 +68,9 @@ namespace IAStorUI
                 return;
             }
 
-            // Get the Stream object.
-            Stream fileStream = saveFile.OpenFile();
             // The writer takes over the stream, so disposing or closing the writer also closes the
             // file.
-            await using var writer = new StreamWriter(fileStream);
+            await using var writer = new StreamWriter(saveFile.OpenFile());
 
             // First write the info in the current culture.
             var systemReport = await WindowViewModel.SystemData.SystemReport.GatherSystemReport(System.Globalization.CultureInfo.CurrentCulture)

@@ -320,9 +320,9 @@ namespace QuadaNix.Pages.ViewModels
         {
             // ToArray takes the ids now, since DrivesDataGrid_OnUnloaded unselects all drives
             // before the caller reads the result.
-            var drives = DataModel.SelectedDrivesCount <= 0 ? Enumerable.Empty<Guid>() : DataModel.SelectedDrives.Select(drive => drive.Model.Id).ToArray();
+            var guids = DataModel.SelectedDrivesCount <= 0 ? Enumerable.Empty<Guid>() : DataModel.SelectedDrives.Select(drive => drive.Model.Id).ToArray();
 
-            SetResult(Tuple.Create(selectedRaidLevel?.RaidLevel, drives,
+            SetResult(Tuple.Create(selectedRaidLevel?.RaidLevel, guids,
                 SelectedStripSize?.StripSize, VolumeName));
         }
 
